@@ -1,0 +1,75 @@
+using System.IO;
+
+namespace NetworkLayer.Utilitaires
+{
+    /// <summary>
+    /// Passes every call to SourceStream except Close, so a consumer that disposes this wrapper
+    /// leaves the inner stream open.
+    /// </summary>
+    public class NonClosingStream : Stream
+    {
+        private Stream SourceStream;
+
+        public NonClosingStream (Stream SourceStream)
+        {
+            this.SourceStream = SourceStream;
+        }
+
+        public override bool CanRead
+        {
+            get { return SourceStream.CanRead; }
+        }
+
+        public override bool CanSeek
+        {
+            get { return SourceStream.CanSeek; }
+        }
+
+        public override bool CanWrite
+        {
+            get { return SourceStream.CanWrite; }
+        }
+
+        public override void Flush ()
+        {
+            SourceStream.Flush ();
+        }
+
+        public override long Length
+        {
+            get { return SourceStream.Length; }
+        }
+
+        public override long Position
+        {
+            get { return SourceStream.Position; }
+            set { SourceStream.Position = value; }
+        }
+
+        public override int Read (byte[] buffer, int offset, int count)
+        {
+            return SourceStream.Read (buffer, offset, count);
+        }
+
+        public override long Seek (long offset, SeekOrigin origin)
+        {
+            return SourceStream.Seek (offset, origin);
+        }
+
+        public override void SetLength (long value)
+        {
+            SourceStream.SetLength (value);
+        }
+
+        public override void Write (byte[] buffer, int offset, int count)
+        {
+            SourceStream.Write (buffer, offset, count);
+        }
+
+        public override void Close()
+        {
+            // On ne close pas
+        }
+        
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace TemplateObjet.Interfaces
+{
+    public interface IRemoteFileDesc
+    {
+        List<String> CollectDependencyUID();
+    }
+}

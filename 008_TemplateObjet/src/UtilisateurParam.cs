@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Runtime.CompilerServices;
+using System.Runtime;
+using System.Xml;
+using System.Xml.Serialization;
+
+
+namespace TemplateObjet
+{
+	/// <summary>
+	/// Parameters keyed by window and name, saved as an XML file in the Cache or Local folder.
+	/// </summary>
+	public class UtilisateurParam
+	{
+		public string DossierCache = "Cache";
+
+		public string DossierLocal = "Local";
+
+		public bool EnCache;
+
+		private string _NameFileXml = "";
+
+		private Dictionary<string, UtilisateurParam.ParamGenerals.CValue> _DicParamValue = new Dictionary<string, UtilisateurParam.ParamGenerals.CValue>();
+
+		private string _NomFile = "";
+
+		public string NomFile
+		{
+			get
+			{
+				return this._NomFile;
+			}
+		}
+
+		private UtilisateurParam()
+		{
+		}
+
+		public UtilisateurParam(string NomFile) : this(NomFile, true)
+		{
+		}
+
+		public UtilisateurParam(string NomFile, bool MettreEnCache)
+		{
+			this.EnCache = MettreEnCache;
+			this.LoadXml(NomFile);
+		}
+
+		/// <summary>
+		/// When loading throws, the file is deleted and recreated empty, so every saved parameter
+		/// is lost.
+		/// </summary>
+		public static TemplateObjet.UtilisateurParam OverwriteIfError(string NomFile, bool MettreEnCache)
+		{
+			TemplateObjet.UtilisateurParam utilisateurParam;
+			TemplateObjet.UtilisateurParam utilisateurParam1 = null;
+			try
+			{
+				utilisateurParam = new TemplateObjet.UtilisateurParam(NomFile, MettreEnCache);
+			}
+			catch
+			{
+				utilisateurParam1 = new TemplateObjet.UtilisateurParam()
+				{
+					EnCache = MettreEnCache
+				};
+				File.Delete(utilisateurParam1.GetCompletePath(NomFile));
+				utilisateurParam1.LoadXml(NomFile);
+				utilisateurParam = utilisateurParam1;
+			}
+			return utilisateurParam;
+		}
+
+		/// <summary>
+		/// Builds a path relative to the current directory and creates the folder if needed, for
+		/// example .\Cache\Ecran.V2.Xml.
+		/// </summary>
+		private string GetCompletePath(string Filename)
+		{
+			string str;
+			char directorySeparatorChar;
+			char chr;
+			char chr1;
+			if (!this.EnCache)
+			{
+				if (this.DossierLocal.Length != 0)
+				{
+					// On Windows ".\" matches the separator used in the path built just below.
+					Directory.CreateDirectory(string.Concat(".\\", this.DossierLocal));
+					string str1 = string.Concat(".", Path.DirectorySeparatorChar.ToString());
+					char directorySeparatorChar1 = Path.DirectorySeparatorChar;
+					chr1 = directorySeparatorChar1;
+					str = string.Concat(new string[] { str1, this.DossierLocal.TrimEnd(new char[] { chr1 }), chr1.ToString(), Filename, ".V2.Xml" });
+				}
+				else
+				{
+					str = string.Concat(Filename, ".V2.Xml");
+				}
+			}
+			else if (this.DossierCache.Length != 0)
+			{
+				Directory.CreateDirectory(string.Concat(".", Path.DirectorySeparatorChar.ToString(), this.DossierCache));
+				string str2 = string.Concat(".", Path.DirectorySeparatorChar.ToString());
+				char directorySeparatorChar2 = Path.DirectorySeparatorChar;
+				chr = directorySeparatorChar2;
+				directorySeparatorChar = Path.DirectorySeparatorChar;
+				chr1 = directorySeparatorChar;
+				str = string.Concat(new string[] { str2, this.DossierCache.TrimEnd(new char[] { chr }), chr1.ToString(), Filename, ".V2.Xml" });
+			}
+			else
+			{
+				str = string.Concat(Filename, ".V2.Xml");
+			}
+			return str;
+		}
+
+		public object GetParam(string NameWin, string Param, object defaut)
+		{
+			// The key joins window and parameter with a space, so ("A B", "C") and ("A", "B C")
+			// refer to the same entry.
+			string nameWin = string.Concat(NameWin, " ", Param);
+			if (!this._DicParamValue.ContainsKey(nameWin))
+			{
+				return defaut;
+			}
+			else
+			{
+				return this._DicParamValue[nameWin].Value;
+			}
+		}
+
+		public void LoadXml(string NomFile)
+		{
+			TemplateObjet.UtilisateurParam.ParamGenerals param = new TemplateObjet.UtilisateurParam.ParamGenerals();
+			this._NomFile = NomFile;
+			this._NameFileXml = this.GetCompletePath(NomFile);
+			// A missing file is created at once with an empty parameter list.
+			if (!File.Exists(this._NameFileXml))
+			{
+				param.SaveToXmlFile(this._NameFileXml, Encoding.UTF8);
+			}
+			else
+			{
+				param = SerializableXml<TemplateObjet.UtilisateurParam.ParamGenerals>.LoadFromXmlFile(this._NameFileXml);
+				if (param == null)
+				{
+					param = new TemplateObjet.UtilisateurParam.ParamGenerals();
+				}
+			}
+			foreach (TemplateObjet.UtilisateurParam.ParamGenerals.CValue value in param.Values)
+			{
+				// Duplicate names in the file make Add throw, and a second LoadXml on the same
+				// instance throws for every name already loaded.
+				this._DicParamValue.Add(value.Nom, value);
+			}
+		}
+
+		public void SauveXml()
+		{
+			// Writes to a tmp file first and then swaps it in so a failed write does not damage
+			// the current file.
+			string completePath = this.GetCompletePath("tmp");
+			TemplateObjet.UtilisateurParam.ParamGenerals valuesList = new TemplateObjet.UtilisateurParam.ParamGenerals();
+			foreach (TemplateObjet.UtilisateurParam.ParamGenerals.CValue value in this._DicParamValue.Values)
+			{
+				valuesList.Values.Add(value);
+			}
+			valuesList.SaveToXmlFile(completePath, Encoding.UTF8);
+			try
+			{
+				// Keeps the previous file as sav_ followed by the file name; errors are ignored,
+				// so when the target file is missing the save silently does nothing.
+				File.Replace(completePath, this._NameFileXml, this.GetCompletePath(string.Concat("sav_", this._NomFile)));
+			}
+			catch
+			{
+			}
+		}
+
+		public void SetParam(string NameWin, string Param, object Valeur)
+		{
+			string nameWin = string.Concat(NameWin, " ", Param);
+			if (!this._DicParamValue.ContainsKey(nameWin))
+			{
+				// A new entry is added first so that the assignment below works for both new and
+				// existing names.
+				this._DicParamValue.Add(nameWin, new UtilisateurParam.ParamGenerals.CValue(nameWin, Valeur));
+			}
+			this._DicParamValue[nameWin].Value = Valeur;
+		}
+
+		public class ParamGenerals : SerializableXml<UtilisateurParam.ParamGenerals>
+		{
+			public List<UtilisateurParam.ParamGenerals.CValue> Values = new List<UtilisateurParam.ParamGenerals.CValue>();
+
+			public ParamGenerals()
+			{
+			}
+
+			public class CValue
+			{
+				public string Nom = "";
+
+				public object Value;
+
+				public CValue()
+				{
+				}
+
+				public CValue(string Nom, object Value)
+				{
+					this.Nom = Nom;
+					this.Value = Value;
+				}
+			}
+		}
+	}
+}
