@@ -7,7 +7,7 @@ namespace TemplateObjet
 	/// <summary>
 	/// XML wrapper around UserConfort for saving window and screen preferences.
 	/// </summary>
-	public class UserConfortXML : SerializableXml<UserConfortXML>
+	public class UserConfortXML : SerializableXml<UserConfortXML>, IOperationAfterXmlLoad
 	{
 		private static string _UserConfortXMLVide = "";
 
@@ -23,6 +23,14 @@ namespace TemplateObjet
 			// since the last load would not be written.
 			this.UserConfort.CalCulList();
 			return base.ToXml();
+		}
+
+		/// <summary>
+		/// Rebuilds the preferences dictionary from the loaded list.
+		/// </summary>
+		public void OnXmlLoad()
+		{
+			this.UserConfort.CalCulDic();
 		}
 
 		public static string UserConfortXMLVide()

@@ -88,8 +88,7 @@ namespace TemplateObjet
 			{
 				if (this.DossierLocal.Length != 0)
 				{
-					// On Windows ".\" matches the separator used in the path built just below.
-					Directory.CreateDirectory(string.Concat(".\\", this.DossierLocal));
+					Directory.CreateDirectory(string.Concat(".", Path.DirectorySeparatorChar.ToString(), this.DossierLocal));
 					string str1 = string.Concat(".", Path.DirectorySeparatorChar.ToString());
 					char directorySeparatorChar1 = Path.DirectorySeparatorChar;
 					chr1 = directorySeparatorChar1;

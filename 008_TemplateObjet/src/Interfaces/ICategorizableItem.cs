@@ -36,6 +36,6 @@ namespace TemplateObjet.Interfaces
         /// <summary>
         /// Indique si l'élément est activé pour les droits spécifiés.
         /// </summary>
-        Boolean IsEnabled(Rights Rights);
+        Boolean IsEnabled(DefinitionsRights Rights);
     }
 }

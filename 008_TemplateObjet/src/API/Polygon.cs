@@ -1,0 +1,12 @@
+using System.Drawing;
+
+namespace TemplateObjet.API
+{
+    /// <summary>
+    /// Outline, in points, of a designer object.
+    /// </summary>
+    public class Polygon
+    {
+        public PointF[] Points;
+    }
+}
