@@ -229,7 +229,7 @@ namespace TemplateObjet
 			{
 				_OSVersion = Environment.OSVersion,
 				_FrameworkVersion = Environment.Version,
-				_lAllocatedRensarenMemory = Environment.WorkingSet
+				_lAllocatedRensarenMemory = Process.GetCurrentProcess().WorkingSet64
 			};
 			TemplateObjet.SystemInformations systemInformation = collector;
 			try
