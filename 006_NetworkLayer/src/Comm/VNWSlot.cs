@@ -386,7 +386,7 @@ namespace NetworkLayer.Comm
                         try
                         {
                            if (this.ParentDaemon.UltraDebugLog)
-                              traitment.Logs.Log( logger.LogLevel.Debug, "{0}", message);
+                              traitment.Logs.Log( logger.LogLevel.DEBUG, "{0}", message);
 
                            // With the NP option, every message starts with two hex digits counting
                            // 00 to FF then wrapping, e.g. after FF the next expected number is 00.

@@ -2,7 +2,6 @@
 
 using System;
 using TemplateObjet;
-using LogFile = LoggerLayer.LogFile;
 
 #endregion
 

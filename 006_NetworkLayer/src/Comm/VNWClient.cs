@@ -1,0 +1,87 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+namespace NetworkLayer.Comm
+{
+   /// <summary>
+   /// Client side of a link to a VNWDaemon: sends queries and reads the answers, one query at a
+   /// time.
+   /// </summary>
+   public class VNWClient : VNWEndPoint
+   {
+      private VNWNetworkReader _Reader;
+      private int _PacketsNoCtrlReceived;
+
+      public delegate void PacketReceivedEventHandler(VNWClient client, VNWPacket packet);
+
+      /// <summary>
+      /// Raised for a packet that is not the answer being waited for (a planned packet).
+      /// </summary>
+      public event PacketReceivedEventHandler PacketReceived;
+
+      public bool Online { get { return _Socket != null; } }
+
+      public void Connect(string host, int port)
+      {
+         TcpClient tcp = new TcpClient();
+         tcp.NoDelay = true;
+         tcp.Connect(host, port);
+         _Socket = tcp.Client;
+         NetStream = new VNWNetStream(this);
+         _Reader = new VNWNetworkReader(_Socket, _StatsCollector.Receive, null);
+      }
+
+      public void Send(VNWPacket packet)
+      {
+         lock (NetStream.WriteSocketAccessSyncObj)
+         {
+            packet.Export(NetStream, _EndPointCaps);
+            NetStream.Flush();
+         }
+      }
+
+      /// <summary>
+      /// Next packet from the daemon; protocol option changes are applied on the way.
+      /// </summary>
+      public VNWPacket Receive()
+      {
+         while (true)
+         {
+            string line = _Reader.ReadNetwork();
+            if ((_EndPointCaps.ProtocolFlags & VNWCapabilities.PacketOptions.NP) == VNWCapabilities.PacketOptions.NP)
+            {
+               int no = int.Parse(line.Substring(0, 2), NumberStyles.HexNumber);
+               if (no != _PacketsNoCtrlReceived) throw new IOException("Perte de paquets détectée");
+               _PacketsNoCtrlReceived = (_PacketsNoCtrlReceived + 1) & 0xFF;
+               line = line.Substring(2);
+            }
+            VNWPacket p = VNWPacket.BuildFromNetworkMsg(_EndPointCaps, line);
+            if (p == null) continue;
+            if (p.Type == VNWTypePacket.ProtocolOptionsChanged)
+            {
+               _EndPointCaps.ProtocolFlags = (VNWCapabilities.PacketOptions)Enum.Parse(typeof(VNWCapabilities.PacketOptions), p.Query);
+               continue;
+            }
+            return p;
+         }
+      }
+
+      /// <summary>
+      /// Sends a query and returns its answer or the daemon's error packet.
+      /// </summary>
+      public VNWPacket Ask(VNWPacket query)
+      {
+         Send(query);
+         while (true)
+         {
+            VNWPacket p = Receive();
+            if (p.Type == VNWTypePacket.Error || (p.Type == VNWTypePacket.Answer && p.Query == query.Query)) return p;
+            PacketReceivedEventHandler handler = PacketReceived;
+            if (handler != null) handler(this, p);
+         }
+      }
+   }
+}
