@@ -24,11 +24,11 @@ namespace NetworkLayer.Utilitaires
       private Stream _BaseStream;
 
       /// <summary>
-      /// Cette propriété indique si on a atteint la fin du flux
+      /// Cette propriété indique si on a atteint la fin du flux et lu tout le dernier bloc
       /// </summary>
       public bool EndOfStream
       {
-         get { return this._EndOfFile; }
+         get { return this._EndOfFile && (this._LectureNormale ? this._PositionInBuffer >= this._BufferValidLen : this._PositionInBuffer < 0); }
       }
 
       public AStreamReader( String Path) : this( new FileStream( Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -93,7 +93,7 @@ namespace NetworkLayer.Utilitaires
       {
          List<byte> retour = new List<byte>();
 
-         while (!this._EndOfFile)
+         while (!this._EndOfFile || this._PositionInBuffer >= 0)
          {
             int start = this._PositionInBuffer;
             bool nltofound = false;
@@ -145,8 +145,12 @@ namespace NetworkLayer.Utilitaires
             }
             else
             {
+               // At the file start, the bytes gathered are its first line.
                if (this._EndOfFile)
-                  return "";
+               {
+                  char[] strRet = new char[retour.Count];
+                  return new string( strRet, 0, this._StringDecoder.GetChars( retour.ToArray(), 0, retour.Count, strRet, 0, true));
+               }
 
                int retToRead = 0;
                // Reads one block behind the current position, or only the remaining head of the
@@ -165,8 +169,7 @@ namespace NetworkLayer.Utilitaires
                   this._PositionInBuffer--;
                this._IgnoreNextLF = false;
 
-               // A short block means the file start is reached; the loop then ends and the
-               // remaining bytes of the first line are not returned.
+               // A short block means the file start is reached; its lines are still returned.
                if (retToRead < this._Buffer.Length)
                   this._EndOfFile = true;
             }
@@ -183,7 +186,7 @@ namespace NetworkLayer.Utilitaires
       {
          StringBuilder retour = new StringBuilder();
          char[] cars = new char[this._Buffer.Length];
-         while (!this._EndOfFile)
+         while (!this._EndOfFile || this._PositionInBuffer < this._BufferValidLen)
          {
             int start = this._PositionInBuffer;
             bool nltofound = false;
@@ -223,8 +226,9 @@ namespace NetworkLayer.Utilitaires
             }
             else
             {
+               // At the end of the file, the text gathered is its last line.
                if (this._EndOfFile)
-                  return "";
+                  return retour.ToString();
 
                this._BufferValidLen = this._BaseStream.Read( this._Buffer, 0, this._Buffer.Length);
                this._PositionInBuffer = 0;
@@ -232,8 +236,7 @@ namespace NetworkLayer.Utilitaires
                   this._PositionInBuffer++;
                this._IgnoreNextLF = false;
 
-               // A short read marks end of file, so text after the last line break in the final
-               // block is never returned.
+               // A short read marks end of file; the lines of the final block are still returned.
                if (this._BufferValidLen < this._Buffer.Length)
                   this._EndOfFile = true;
             }
