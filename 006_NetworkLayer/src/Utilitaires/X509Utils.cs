@@ -50,10 +50,9 @@ namespace NetworkLayer.Utilitaires
         /// <returns></returns>
         public static X509Certificate2 LoadFromPEM(string PEMFormat)
         {
-            X509Certificate2 cert = new X509Certificate2() ;
             // The input must be base64 without the PEM header lines, otherwise FromBase64String
             // throws.
-            cert.Import(Convert.FromBase64String(PEMFormat)) ;
+            X509Certificate2 cert = new X509Certificate2(Convert.FromBase64String(PEMFormat)) ;
             return cert ;
         }
 
