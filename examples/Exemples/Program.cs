@@ -14,6 +14,7 @@ namespace Exemples
             { "logs", Fondations.Logs },
             { "licence", Fondations.Licence },
             { "modeles", Fondations.Modeles },
+            { "reseau", Reseau.Run },
         };
 
         public static int Main(string[] args)
