@@ -13,15 +13,6 @@ namespace BackEnd.Tests
 {
     public class FtpZipTests
     {
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         private static string Run(string file, string args)
         {
             var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true });
@@ -34,18 +25,10 @@ namespace BackEnd.Tests
         public void FtpClientUploadsWithProgressDeletesAndRefusesAWrongPassword()
         {
             string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-            int port = FreePort();
-            Process server = Process.Start(new ProcessStartInfo("/usr/bin/python3",
-                "-m pyftpdlib -i 127.0.0.1 -p " + port + " -w -u bob -P secret -d " + root) { UseShellExecute = false, RedirectStandardError = true });
-            server.ErrorDataReceived += (s, e) => { };
-            server.BeginErrorReadLine();
+            int port = LocalServers.FreePort();
+            Process server = LocalServers.StartFtp(root, port);
             try
             {
-                for (int i = 0; i < 100; i++)
-                {
-                    try { new TcpClient("127.0.0.1", port).Close(); break; }
-                    catch (SocketException) { Thread.Sleep(100); }
-                }
                 string local = Path.GetTempFileName();
                 File.WriteAllBytes(local, new byte[200000]);
                 foreach (string scheme in new[] { "ftp", "pftp" })

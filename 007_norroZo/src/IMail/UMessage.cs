@@ -370,7 +370,7 @@ namespace norroZo.IMail
 								
 						try
 						{
-							using (Stream fs = File.Open(zipArchive, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.Read))
+							using (Stream fs = File.Open(zipArchive, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
 							using (ZipSecurizedArchive zipArchiveStream = new ZipSecurizedArchive(fs))
 							{
 								zipArchiveStream.Password = null; // V4.13 :Pas de zip encrypté
@@ -530,10 +530,10 @@ namespace norroZo.IMail
 		public Bouncing[] SendNow(ContexteReplicateur ctx, string systemName = null, bool cleanupOnSuccess = true, bool cleanupOnError = true, bool throwExceptionOnBouncing = false)
 		{
 			// Prépare l'envoi
-			_PrepareSending(ctx, systemName);
+			UMessage msg = _PrepareSending(ctx, systemName);
 
 			ReplicationDaemon parentDaemon = ctx.Daemon;
-			Bouncing[] bounces = _ProceedToSend(parentDaemon, ctx.ProgressTraitment, cleanupOnSuccess, cleanupOnError);
+			Bouncing[] bounces = msg._ProceedToSend(parentDaemon, ctx.ProgressTraitment, cleanupOnSuccess, cleanupOnError);
 
 			if (bounces != null && bounces.Length > 0)
 			{
@@ -866,7 +866,7 @@ namespace norroZo.IMail
 						{
 							try
 							{
-								using (DisposableContexteReplicateur repCtx = DisposableContexteReplicateur.Init(workingTraitment, parentDaemon))
+								using (DisposableContexteReplicateur repCtx = DisposableContexteReplicateur.Init(workingTraitment, parentDaemon, _Sender, null))
 								{
 									MetierMsg msg = new MetierMsg(_SenderName, Subject);
 									// Both bodies are joined with the big body first. Otherwise
