@@ -15,6 +15,7 @@ namespace Exemples
             { "licence", Fondations.Licence },
             { "modeles", Fondations.Modeles },
             { "reseau", Reseau.Run },
+            { "message", Message.Run },
         };
 
         public static int Main(string[] args)
