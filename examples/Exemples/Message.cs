@@ -14,15 +14,6 @@ namespace Exemples
     /// </summary>
     public static class Message
     {
-        /// <summary>
-        /// The host's part: every processor of norroZo is registered.
-        /// </summary>
-        public static void RegisterProcessors()
-        {
-            foreach (Type t in typeof(UMessageProcessor).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(UMessageProcessor)) && !t.IsAbstract))
-                UMessage.RegisterProcessingHandler((UMessageProcessor)Activator.CreateInstance(t, true));
-        }
-
         public static void Run(string[] args)
         {
             string dir = Path.GetFullPath(args[1]);
@@ -30,7 +21,7 @@ namespace Exemples
             daemon.Config.RemoteConfiguration.SmtpHost = "127.0.0.1";
             daemon.Config.RemoteConfiguration.SmtpPort = int.Parse(args[2]);
             com.ovh.www.managerService.SmsFolder = Path.Combine(dir, "sms");
-            RegisterProcessors();
+            Replicateur.Hote.RegisterProcessors();
             ProgressTraitment t = new ProgressTraitment();
             IDbConnection c = daemon.SqlPool.GetConnection(t);
             try

@@ -16,6 +16,7 @@ namespace Exemples
             { "modeles", Fondations.Modeles },
             { "reseau", Reseau.Run },
             { "message", Message.Run },
+            { "cron", Cron.Run },
         };
 
         public static int Main(string[] args)

@@ -24,8 +24,7 @@ namespace BackEnd.Tests
         public Replicateur()
         {
             Daemon = new ReplicationDaemon(Path.Combine(Dir, "rep.db"), Path.Combine(Dir, "zone"));
-            foreach (Type t in typeof(UMessageProcessor).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(UMessageProcessor)) && !t.IsAbstract))
-                UMessage.RegisterProcessingHandler((UMessageProcessor)Activator.CreateInstance(t, true));
+            global::Replicateur.Hote.RegisterProcessors();
             Sql("UPDATE profil SET email = 'admin@exemple.com' WHERE no_profil = '16384'");
         }
 

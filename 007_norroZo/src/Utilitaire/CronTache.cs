@@ -436,6 +436,7 @@ namespace norroZo.Utilitaire
 			tache.SetDateString("0", "22", "*", "*", "*", "*");
 			tache.NoProfil = No_Profil;
 			tache.Libelle = LoadResources.LoadPack.Translate("Remise en exploitation des opérations râtées");
+			result.Add(tache.InstructionSave());
 			
 			// maintenance de la base
 			tache = new CronTache();
