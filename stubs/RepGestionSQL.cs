@@ -32,7 +32,14 @@ namespace RepGestionSQL
     {
         public delegate void DataTraitmentEventHandler(SQLDirectReader Reader, SQLReaderResult SqlDataResult);
 
+        public delegate void RawTraitementEventHandler(SQLDirectReader Reader);
+
         public event DataTraitmentEventHandler DatasTraitment;
+
+        /// <summary>
+        /// Raised, for a reader built without SQL, with the reader itself.
+        /// </summary>
+        public event RawTraitementEventHandler RawTraitement;
 
         public object ContextReturnData { get; set; }
 
@@ -53,6 +60,11 @@ namespace RepGestionSQL
             _Sql = sql;
         }
 
+        public SQLDirectReader(ISqlPool pool)
+        {
+            _Pool = pool;
+        }
+
         public SQLDirectReader OnData(DataTraitmentEventHandler handler)
         {
             DatasTraitment += handler;
@@ -70,6 +82,11 @@ namespace RepGestionSQL
         public void Execute(ProgressTraitment traitment)
         {
             _Traitment = traitment;
+            if (_Sql == null)
+            {
+                RawTraitement?.Invoke(this);
+                return;
+            }
             IDbConnection connection = _Connection ?? _Pool.GetConnection(traitment);
             try
             {

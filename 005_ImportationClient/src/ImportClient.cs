@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using DesignProgress;
-using ExeDirect;
 using ImportationClient.Client;
 using logger;
 using LienSGBDM;

@@ -237,3 +237,22 @@ namespace RepGestionBase.Replication
         }
     }
 }
+
+namespace RepGestionBase.Replication
+{
+    public enum eRRReussite { reussite, echec }
+
+    /// <summary>
+    /// Message codes of the replicator's refusals.
+    /// </summary>
+    public enum eMessageErreur { JourFerme = 0x0100012C }
+
+    /// <summary>
+    /// Answer of the replicator to an instruction.
+    /// </summary>
+    public class RepMessage
+    {
+        public eRRReussite AnswerCode;
+        public string StrErr = "";
+    }
+}

@@ -94,6 +94,13 @@ namespace RepGestionBase
             SqlPool = new SqlPool(databaseFile);
             System.IO.Directory.CreateDirectory(zonePath);
             CreateTables();
+            Queries.Add("LOGIN", new RequeteLogin(this));
+            Queries.Add("INSTRUCTION", new RequeteInstruction(this));
+        }
+
+        public override object CreateSlotContext()
+        {
+            return new SessionClient();
         }
 
         public RepEnvironment Environment { get { return CreateEnvironment(); } }

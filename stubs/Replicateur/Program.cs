@@ -1,5 +1,5 @@
-// Stand-in replicator server program: serves the queries of the clients on 127.0.0.1 and runs its
-// queue and scheduled tasks, on a SQLite database file and a zone folder.
+// Stand-in replicator server program: serves the queries of the clients (LOGIN, INSTRUCTION) on
+// 127.0.0.1 and runs its queue and scheduled tasks, on a SQLite database file and a zone folder.
 using System;
 using System.IO;
 using System.Net;
@@ -11,14 +11,22 @@ namespace Replicateur
     {
         public static int Main(string[] args)
         {
-            if (args.Length < 2)
+            string db = null, zone = null;
+            int port = 3000;
+            for (int i = 0; i + 1 < args.Length; i += 2)
             {
-                Console.WriteLine("Replicateur <base.db> <dossier zone> [port (3000)]");
+                if (args[i] == "--db") db = args[i + 1];
+                else if (args[i] == "--zone") zone = args[i + 1];
+                else if (args[i] == "--port") port = int.Parse(args[i + 1]);
+            }
+            if (db == null || zone == null)
+            {
+                Console.WriteLine("Replicateur --db <base.db> --zone <dossier> [--port <port (3000)>]");
                 return 1;
             }
-            ReplicationDaemon daemon = Hote.Create(Path.GetFullPath(args[0]), Path.GetFullPath(args[1]), "Replicateur");
+            ReplicationDaemon daemon = Hote.Create(Path.GetFullPath(db), Path.GetFullPath(zone), "Replicateur");
             daemon.Logs.LogSystem.RecordOnConsole(1);
-            daemon.Start(new IPEndPoint(IPAddress.Loopback, args.Length > 2 ? int.Parse(args[2]) : 3000));
+            daemon.Start(new IPEndPoint(IPAddress.Loopback, port));
             daemon.StartScheduler();
             Console.WriteLine("Réplicateur prêt sur " + daemon.LocalEndPoint + " (fin : Ctrl+C)");
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);

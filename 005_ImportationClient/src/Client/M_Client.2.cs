@@ -12,7 +12,7 @@ namespace ImportationClient.Client
     /// <summary>
     /// Loads the XML mapping once, then turns a data file into replication instructions.
     /// </summary>
-    public class M_Client
+    public partial class M_Client
     {
         public ParamImport Param = null;
 
@@ -21,6 +21,8 @@ namespace ImportationClient.Client
             try
             {
                 Param = ParamImport.LoadFile(UrlParam, Encoding.UTF8);
+                _ParamClient = Param.ParamClient;
+                _Format = new System.Globalization.CultureInfo("en-GB", true);
             }
             catch (Exception err)
             {

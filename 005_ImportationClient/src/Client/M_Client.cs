@@ -22,7 +22,7 @@ using TemplateObjet.API;
 
 namespace ImportationClient.Client
 {
-    class M_Client
+    partial class M_Client
     {
         InfoTable _Membre;
         InfoTable _Adresses;
@@ -50,9 +50,8 @@ namespace ImportationClient.Client
         List<string> _Liste;
 
 
-        public M_Client(string ParamXML)
+        public Instructions Load(string NonFichier, Traitment Traitment, ProgressStep ProgressStep)
         {
-            this._ParamClient = TemplateObjet.SerializableXml<ParamImport>.LoadFromXmlFile(ParamXML).ParamClient;
             this._Membre = SGBDM.ListeConnexions.BaseSchema.ReturnObject("membre");
             this._Adresses = SGBDM.ListeConnexions.BaseSchema.ReturnObject("adresses");
             this._Code = SGBDM.ListeConnexions.BaseSchema.ReturnObject("code");
@@ -72,11 +71,6 @@ namespace ImportationClient.Client
             this._Fax = this._Adresses.Champs.ReturnObject("fax");
             this._Ean = this._Code.Champs.ReturnObject("code");
 
-            this._Format = new System.Globalization.CultureInfo("en-GB", true);
-        }
-
-        public Instructions Load(string NonFichier, Traitment Traitment, ProgressStep ProgressStep)
-        {
             lock (this)
             {
                 FileInfo File = new FileInfo(NonFichier);
