@@ -8,7 +8,6 @@ using TemplateObjet;
 using logger;
 using Parametre;
 using LoadResources;
-using VegaWorkspace.Licences;
 using ObnoTor.FormFlottante;
 using PlugIns;
 

@@ -17,6 +17,7 @@ namespace Exemples
             { "reseau", Reseau.Run },
             { "message", Message.Run },
             { "cron", Cron.Run },
+            { "fenetre", Fenetre.Run },
         };
 
         public static int Main(string[] args)

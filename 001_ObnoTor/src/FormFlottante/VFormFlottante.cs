@@ -32,6 +32,7 @@ namespace ObnoTor.FormFlottante
             //
             //This call is required by the Windows Form Designer.
             this.InitializeComponent();
+            if (TabForm != null) { this.Controls.Add(TabForm); this.VFormFlottante_SizeChanged(this, EventArgs.Empty); }
         }
 
         //
