@@ -111,22 +111,29 @@ namespace RepGestionBase
         }
 
         /// <summary>
+        /// A command of SQL with its parameters (@p0, @p1...) on the connection given.
+        /// </summary>
+        private static IDbCommand Command(IDbConnection connection, string sql, object[] values)
+        {
+            IDbCommand command = connection.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; i < values.Length; i++)
+            {
+                IDbDataParameter p = command.CreateParameter();
+                p.ParameterName = "@p" + i;
+                p.Value = values[i] ?? DBNull.Value;
+                command.Parameters.Add(p);
+            }
+            return command;
+        }
+
+        /// <summary>
         /// Runs SQL with its parameters (@p0, @p1...) on the connection given.
         /// </summary>
         public static int Execute(IDbConnection connection, string sql, params object[] values)
         {
-            using (IDbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
-                {
-                    IDbDataParameter p = command.CreateParameter();
-                    p.ParameterName = "@p" + i;
-                    p.Value = values[i] ?? DBNull.Value;
-                    command.Parameters.Add(p);
-                }
+            using (IDbCommand command = Command(connection, sql, values))
                 return command.ExecuteNonQuery();
-            }
         }
 
         /// <summary>
@@ -135,19 +142,9 @@ namespace RepGestionBase
         public static List<string> ReadColumn(IDbConnection connection, string sql, params object[] values)
         {
             List<string> result = new List<string>();
-            using (IDbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = sql;
-                for (int i = 0; i < values.Length; i++)
-                {
-                    IDbDataParameter p = command.CreateParameter();
-                    p.ParameterName = "@p" + i;
-                    p.Value = values[i] ?? DBNull.Value;
-                    command.Parameters.Add(p);
-                }
-                using (IDataReader reader = command.ExecuteReader())
-                    while (reader.Read()) result.Add(reader.IsDBNull(0) ? null : Convert.ToString(reader.GetValue(0), CultureInfo.InvariantCulture));
-            }
+            using (IDbCommand command = Command(connection, sql, values))
+            using (IDataReader reader = command.ExecuteReader())
+                while (reader.Read()) result.Add(reader.IsDBNull(0) ? null : Convert.ToString(reader.GetValue(0), CultureInfo.InvariantCulture));
             return result;
         }
 
