@@ -148,13 +148,8 @@ namespace RepGestionBase
             IDbConnection c = daemon.SqlPool.GetConnection(null);
             try
             {
-                using (IDbCommand command = c.CreateCommand())
+                using (IDbCommand command = ReplicationDaemon.Command(c, "SELECT utilisateur, droits FROM profil WHERE no_profil = @p0", noProfil))
                 {
-                    command.CommandText = "SELECT utilisateur, droits FROM profil WHERE no_profil = @p0";
-                    IDbDataParameter p = command.CreateParameter();
-                    p.ParameterName = "@p0";
-                    p.Value = noProfil;
-                    command.Parameters.Add(p);
                     using (IDataReader r = command.ExecuteReader())
                         if (r.Read()) { Username = r.GetString(0); Droits = r.GetString(1); }
                     command.CommandText = "SELECT cle, valeur FROM profil_param WHERE no_profil = @p0";

@@ -113,7 +113,7 @@ namespace RepGestionBase
         /// <summary>
         /// A command of SQL with its parameters (@p0, @p1...) on the connection given.
         /// </summary>
-        private static IDbCommand Command(IDbConnection connection, string sql, object[] values)
+        internal static IDbCommand Command(IDbConnection connection, string sql, params object[] values)
         {
             IDbCommand command = connection.CreateCommand();
             command.CommandText = sql;

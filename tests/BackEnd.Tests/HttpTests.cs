@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using NetworkLayer.Utilitaires;
@@ -21,11 +20,7 @@ namespace BackEnd.Tests
 
         public LocalHttpServer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
+            Url = "http://127.0.0.1:" + LocalServers.FreePort() + "/";
             _Listener.Prefixes.Add(Url);
             _Listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();

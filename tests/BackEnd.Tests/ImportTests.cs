@@ -45,9 +45,18 @@ namespace BackEnd.Tests
             mapping.SaveToXmlFile(map, Encoding.UTF8);
             string file = Write(rep.Dir, "clients.csv", data);
             Connexion.DefaultPort = rep.Daemon.LocalEndPoint.Port;
+            return Window(map, file, user, pw, rep.Daemon.LocalEndPoint.Port.ToString());
+        }
+
+        /// <summary>
+        /// Runs the import window with these arguments, presses "Importation" and returns the
+        /// messages it showed.
+        /// </summary>
+        private static List<string> Window(string map, string data, string user = "", string pw = "", string port = "0")
+        {
             return Ecran.Run(() =>
             {
-                var form = new ImportClient(map, file, user, pw, "127.0.0.1", rep.Daemon.LocalEndPoint.Port.ToString());
+                var form = new ImportClient(map, data, user, pw, "127.0.0.1", port);
                 Ecran.ClickWhenShown(form, "bOk");
                 Application.Run(form);
             });
@@ -98,20 +107,10 @@ namespace BackEnd.Tests
 
                 string map = Write(rep.Dir, "mauvais.xml", "<ParamImport><ParamClient>");
                 Connexion.DefaultPort = rep.Daemon.LocalEndPoint.Port;
-                List<string> bad = Ecran.Run(() =>
-                {
-                    var form = new ImportClient(map, Path.Combine(rep.Dir, "absent.csv"), "", "", "127.0.0.1", "0");
-                    Ecran.ClickWhenShown(form, "bOk");
-                    Application.Run(form);
-                });
+                List<string> bad = Window(map, Path.Combine(rep.Dir, "absent.csv"));
                 Assert.StartsWith("Erreur sur le fichier de paramétrage XML", Assert.Single(bad));
                 Mapping().SaveToXmlFile(map, Encoding.UTF8);
-                List<string> missing = Ecran.Run(() =>
-                {
-                    var form = new ImportClient(map, Path.Combine(rep.Dir, "absent.csv"), "", "", "127.0.0.1", "0");
-                    Ecran.ClickWhenShown(form, "bOk");
-                    Application.Run(form);
-                });
+                List<string> missing = Window(map, Path.Combine(rep.Dir, "absent.csv"));
                 Assert.StartsWith("De lecture de fichier\nAttention le fichier", Assert.Single(missing));
 
                 rep.Sql("INSERT INTO profil (no_profil, utilisateur, mot_de_passe) VALUES ('20', 'bob', @p0)", TemplateObjet.API.Md5Hash.HexaHash(Encoding.UTF8.GetBytes("secret")));
@@ -119,12 +118,7 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { "Erreur de connexion" }, Import(rep, Mapping(), line, "bob", "faux"));
                 int port = rep.Daemon.LocalEndPoint.Port;
                 rep.Daemon.Stop();
-                List<string> noServer = Ecran.Run(() =>
-                {
-                    var form = new ImportClient(map, Path.Combine(rep.Dir, "clients.csv"), "", "", "127.0.0.1", port.ToString());
-                    Ecran.ClickWhenShown(form, "bOk");
-                    Application.Run(form);
-                });
+                List<string> noServer = Window(map, Path.Combine(rep.Dir, "clients.csv"), port: port.ToString());
                 Assert.Equal(new[] { "Erreur de connexion" }, noServer);
             }
         }
