@@ -17,13 +17,15 @@ namespace BackEnd.Tests
             return lines;
         }
 
+        // 512 bytes, twice the reader's block, with and without a final break; empty lines after LF and CR.
         [Theory]
-        [InlineData(0)]
-        [InlineData(300)]
-        public void AStreamReaderReadsForwardsAndBackwards(int padding)
+        [InlineData(83, "\n")]
+        [InlineData(84, "")]
+        public void AStreamReaderReadsForwardsAndBackwards(int padding, string fin)
         {
-            var lines = new[] { "première", new string('é', 200), new string('x', padding), "ligne\u20ac", "", "fin" };
-            string text = lines[0] + "\r\n" + lines[1] + "\n" + lines[2] + "\r" + lines[3] + "\r\n" + lines[4] + "\n" + lines[5] + "\n";
+            var lines = new[] { "première", new string('é', 200), new string('x', padding), "ligne\u20ac", "", "", "", "fin" };
+            string text = lines[0] + "\r\n" + lines[1] + "\n" + lines[2] + "\r" + lines[3] + "\n\n\r\r" + lines[7] + fin;
+            Assert.Equal(512, Encoding.UTF8.GetByteCount(text));
             var reader = new AStreamReader(new MemoryStream(Encoding.UTF8.GetBytes(text)));
             Assert.Equal(lines, ReadAll(reader));
             reader.Revert();

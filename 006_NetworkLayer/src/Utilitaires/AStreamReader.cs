@@ -19,6 +19,10 @@ namespace NetworkLayer.Utilitaires
       /// </summary>
       private int _BufferValidLen;
       private bool _IgnoreNextLF;
+      /// <summary>
+      /// En lecture inverse, un saut de ligne au début du fichier laisse une première ligne vide à rendre
+      /// </summary>
+      private bool _LigneVideEnTete;
       private System.Text.Decoder _StringDecoder;
       private bool _Inited;
       private Stream _BaseStream;
@@ -28,7 +32,7 @@ namespace NetworkLayer.Utilitaires
       /// </summary>
       public bool EndOfStream
       {
-         get { return this._EndOfFile && (this._LectureNormale ? this._PositionInBuffer >= this._BufferValidLen : this._PositionInBuffer < 0); }
+         get { return this._EndOfFile && (this._LectureNormale ? this._PositionInBuffer >= this._BufferValidLen : this._PositionInBuffer < 0 && !this._LigneVideEnTete); }
       }
 
       public AStreamReader( String Path) : this( new FileStream( Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
@@ -68,10 +72,18 @@ namespace NetworkLayer.Utilitaires
             this._BaseStream.Seek( 0, SeekOrigin.End);
          this._Inited = true;
          this._EndOfFile = false;
-         // Backward mode reads and discards one line first, so the empty text after a trailing
-         // line break is not returned as the last line.
-         if (!this._LectureNormale)
-            this.ReadBackward();
+         this._LigneVideEnTete = false;
+         this._BufferValidLen = 0;
+         this._PositionInBuffer = 0;
+         // When the file ends with a line break, backward mode reads and discards one line first,
+         // so the empty text after it is not returned as the last line.
+         if (!this._LectureNormale && this._BaseStream.Length > 0)
+         {
+            this._BaseStream.Seek( -1, SeekOrigin.End);
+            int dernier = this._BaseStream.ReadByte();
+            if (dernier == 0xA || dernier == 0xD)
+               this.ReadBackward();
+         }
       }
 
       public String ReadLine()
@@ -122,15 +134,18 @@ namespace NetworkLayer.Utilitaires
             if (nltofound)
             {
                // A CRLF pair seen backwards is LF then CR; skip the CR too. If the LF sat at index
-               // 0, the CR may end the previous block, so remember to skip it there.
+               // 0, the CR may end the previous block, so remember to skip it there. A break at the
+               // file start leaves an empty first line to return.
+               bool lf = this._Buffer[this._PositionInBuffer] == 0xA;
                this._PositionInBuffer--;
                if (this._PositionInBuffer >= 0)
                {
-                  if (this._Buffer[this._PositionInBuffer] == 0xD)
+                  if (lf && this._Buffer[this._PositionInBuffer] == 0xD)
                      this._PositionInBuffer--;
                }
                else
-                  this._IgnoreNextLF = true;
+                  this._IgnoreNextLF = lf;
+               this._LigneVideEnTete = this._EndOfFile && this._PositionInBuffer < 0;
 
                if (retour.Count > 0)
                {
@@ -169,12 +184,14 @@ namespace NetworkLayer.Utilitaires
                   this._PositionInBuffer--;
                this._IgnoreNextLF = false;
 
-               // A short block means the file start is reached; its lines are still returned.
-               if (retToRead < this._Buffer.Length)
+               // The file start is reached when the block loaded begins on it, short or not; its
+               // lines are still returned.
+               if (this._BaseStream.Position == 0)
                   this._EndOfFile = true;
             }
          }
 
+         this._LigneVideEnTete = false;
          return "";
       }
 
@@ -212,15 +229,21 @@ namespace NetworkLayer.Utilitaires
             if (nltofound)
             {
                // Consumes the LF of a CRLF; if the CR was the last byte of the block, the LF is
-               // skipped at the start of the next block.
+               // read from the stream now, so that the end of the file is known.
+               bool cr = this._Buffer[this._PositionInBuffer] == 0xD;
                this._PositionInBuffer++;
                if (this._PositionInBuffer < this._BufferValidLen)
                {
-                  if (this._Buffer[this._PositionInBuffer] == 0xA)
+                  if (cr && this._Buffer[this._PositionInBuffer] == 0xA)
                      this._PositionInBuffer++;
                }
-               else
-                  this._IgnoreNextLF = true;
+               else if (cr && !this._EndOfFile)
+               {
+                  if (this._BaseStream.ReadByte() != 0xA)
+                     this._BaseStream.Seek( -1, SeekOrigin.Current);
+                  else if (this._BaseStream.Position == this._BaseStream.Length)
+                     this._EndOfFile = true;
+               }
 
                return retour.ToString();
             }
@@ -232,12 +255,10 @@ namespace NetworkLayer.Utilitaires
 
                this._BufferValidLen = this._BaseStream.Read( this._Buffer, 0, this._Buffer.Length);
                this._PositionInBuffer = 0;
-               if ( this._IgnoreNextLF && this._Buffer[ 0] == 0xA)
-                  this._PositionInBuffer++;
-               this._IgnoreNextLF = false;
 
-               // A short read marks end of file; the lines of the final block are still returned.
-               if (this._BufferValidLen < this._Buffer.Length)
+               // The end of the file is reached when the block read ends on it, short or not; the
+               // lines of the final block are still returned.
+               if (this._BaseStream.Position == this._BaseStream.Length)
                   this._EndOfFile = true;
             }
          }
