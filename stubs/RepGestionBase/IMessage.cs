@@ -9,6 +9,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using TemplateObjet;
+using TemplateObjet.API.SmalltalkHelper;
 
 namespace RepGestionBase.Utilitaire.IMessage
 {
@@ -221,7 +222,7 @@ namespace RepGestionBase.Utilitaire.IMessage
         {
             ReplicationDaemon.Execute(ctx.SqlConnection,
                 "INSERT INTO imessage (expediteur, no_profil_expediteur, sujet, corps, destinataires, priorite, date_envoi) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
-                _Sender, ctx.UserParam.No_Profil, _Subject, MessageBody, string.Join("; ", _Destinataires), Priority.ToString(), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                _Sender, ctx.UserParam.No_Profil, _Subject, MessageBody, string.Join("; ", _Destinataires), Priority.ToString(), StringSQL.FormatSQLUDateTime(DateTime.Now));
             return long.Parse(ReplicationDaemon.ReadColumn(ctx.SqlConnection, "SELECT last_insert_rowid()")[0]);
         }
 

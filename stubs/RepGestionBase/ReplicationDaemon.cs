@@ -14,6 +14,7 @@ using RepCommon;
 using RepGestionBase.Utilitaire.IMessage;
 using RepGestionSQL;
 using TemplateObjet;
+using TemplateObjet.API.SmalltalkHelper;
 
 namespace RepGestionBase
 {
@@ -169,11 +170,6 @@ INSERT OR IGNORE INTO profil (no_profil, utilisateur, droits) VALUES (@p0, 'admi
             finally { SqlPool.Delock(c); }
         }
 
-        private static string FormatDate(DateTime d)
-        {
-            return d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-        }
-
         /// <summary>
         /// Queues a work to run from the date given; the work is kept only when its OnEnqueue says
         /// so.
@@ -184,7 +180,7 @@ INSERT OR IGNORE INTO profil (no_profil, utilisateur, droits) VALUES (@p0, 'admi
             IDbConnection c = SqlPool.GetConnection(traitment);
             try
             {
-                Execute(c, "INSERT INTO repqueue (notbefore, titre, xml) VALUES (@p0, @p1, @p2)", FormatDate(notBefore), work.GetWorkTitle(), work.ToXml());
+                Execute(c, "INSERT INTO repqueue (notbefore, titre, xml) VALUES (@p0, @p1, @p2)", StringSQL.FormatSQLUDateTime(notBefore), work.GetWorkTitle(), work.ToXml());
             }
             finally { SqlPool.Delock(c); }
         }
@@ -196,7 +192,7 @@ INSERT OR IGNORE INTO profil (no_profil, utilisateur, droits) VALUES (@p0, 'admi
         {
             List<string> due;
             IDbConnection c = SqlPool.GetConnection(traitment);
-            try { due = ReadColumn(c, "SELECT no_repqueue FROM repqueue WHERE notbefore <= @p0 ORDER BY no_repqueue", FormatDate(DateTime.Now)); }
+            try { due = ReadColumn(c, "SELECT no_repqueue FROM repqueue WHERE notbefore <= @p0 ORDER BY no_repqueue", StringSQL.FormatSQLUDateTime(DateTime.Now)); }
             finally { SqlPool.Delock(c); }
 
             foreach (string no in due)

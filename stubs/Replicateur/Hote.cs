@@ -3,12 +3,12 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.Linq;
 using norroZo.IMail;
 using norroZo.Utilitaire;
 using RepGestionBase;
 using TemplateObjet;
+using TemplateObjet.API.SmalltalkHelper;
 
 namespace Replicateur
 {
@@ -35,7 +35,7 @@ namespace Replicateur
             try
             {
                 List<string> nos = ReplicationDaemon.ReadColumn(c, "SELECT no_crontab FROM crontab WHERE quarantaine = 0 AND nextexecution <= @p0",
-                    DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+                    StringSQL.FormatSQLUDateTime(DateTime.Now));
                 if (nos.Count == 0) return results;
                 taches = CronTache.LoadFromNo(traitment, c, nos.ToArray());
             }

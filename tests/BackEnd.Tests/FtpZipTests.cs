@@ -67,8 +67,7 @@ namespace BackEnd.Tests
             foreach (string password in new[] { null, "secret" })
             {
                 string zip = Path.GetTempFileName();
-                File.WriteAllBytes(zip, new byte[100000]);
-                using (var stream = new FileStream(zip, FileMode.OpenOrCreate))
+                using (var stream = new FileStream(zip, FileMode.Create))
                 using (var archive = new ZipSecurizedArchive(stream))
                 {
                     archive.Password = password;

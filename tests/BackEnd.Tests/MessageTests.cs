@@ -191,8 +191,9 @@ namespace BackEnd.Tests
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(fromStream.DataFilename));
 
                 Assert.Equal("jean@exemple.com", UMessageMAIL.ExtractEmail("Jean Dupont <Jean@Exemple.com>"));
-                Assert.Equal("Jean Dupont ", UMessageMAIL.ExtractName("Jean Dupont <jean@exemple.com>"));
-                Assert.Equal("Jean", UMessageMAIL.ExtractName("jean@exemple.com (Jean)"));
+                Assert.Equal("Jean Dupont", UMessageMAIL.ExtractName("Jean Dupont <jean@exemple.com>"));
+                var paul = UMessageMAIL.GetMailAddress("paul@exemple.com (Paul)");
+                Assert.Equal(new[] { "paul@exemple.com", "Paul" }, new[] { paul.Address, paul.DisplayName });
                 Assert.Equal("défaut", UMessageMAIL.ExtractName("jean@exemple.com", "défaut"));
                 Assert.True(UMessageMAIL.IsMail("a@b.fr; c.d@e-f.com"));
                 Assert.False(UMessageMAIL.IsMail("a@b.fr; pas une adresse"));

@@ -8,11 +8,8 @@ namespace NetworkLayer.Utilitaires
    /// </summary>
    public class ZipSecurizedArchive : ZipOutputStream
    {
-      private readonly Stream _Output;
-
       public ZipSecurizedArchive(Stream output) : base(output)
       {
-         _Output = output;
       }
 
       /// <summary>
@@ -26,16 +23,6 @@ namespace NetworkLayer.Utilitaires
          using (FileStream source = File.OpenRead(sourcePath))
             source.CopyTo(this);
          CloseEntry();
-      }
-
-      public override void Close()
-      {
-         if (!IsFinished)
-         {
-            Finish();
-            if (_Output.CanSeek) _Output.SetLength(_Output.Position);
-         }
-         base.Close();
       }
    }
 }

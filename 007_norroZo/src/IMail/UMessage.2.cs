@@ -343,7 +343,7 @@ namespace norroZo.IMail
                 if (m.Count > 0)
                     foreach (System.Text.RegularExpressions.Match v in m)
                     {
-                        return v.Groups["mail"].Value.ToLower();
+                        return v.Groups["mail"].Value.Trim().ToLower();
                     }
                 else
                     lock (_MailAnalyzerParenthesis)
@@ -352,7 +352,7 @@ namespace norroZo.IMail
                         if (m.Count > 0)
                             foreach (System.Text.RegularExpressions.Match v in m)
                             {
-                                return v.Groups["mail"].Value.ToLower();
+                                return v.Groups["mail"].Value.Trim().ToLower();
                             }
                     }
             }
@@ -371,7 +371,7 @@ namespace norroZo.IMail
                 if (m.Count > 0)
                     foreach (System.Text.RegularExpressions.Match v in m)
                     {
-                        return v.Groups["name"].Value;
+                        return v.Groups["name"].Value.Trim();
                     }
                 else
                     lock (_MailAnalyzerParenthesis)
@@ -380,7 +380,7 @@ namespace norroZo.IMail
                         if (m.Count > 0)
                             foreach (System.Text.RegularExpressions.Match v in m)
                             {
-                                return v.Groups["name"].Value;
+                                return v.Groups["name"].Value.Trim();
                             }
                     }
             }

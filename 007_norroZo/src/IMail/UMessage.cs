@@ -866,7 +866,7 @@ namespace norroZo.IMail
 						{
 							try
 							{
-								using (DisposableContexteReplicateur repCtx = DisposableContexteReplicateur.Init(workingTraitment, parentDaemon, _Sender, null))
+								using (DisposableContexteReplicateur repCtx = DisposableContexteReplicateur.Init(workingTraitment, parentDaemon))
 								{
 									MetierMsg msg = new MetierMsg(_SenderName, Subject);
 									// Both bodies are joined with the big body first. Otherwise

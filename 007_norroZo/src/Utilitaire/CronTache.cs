@@ -166,8 +166,7 @@ namespace norroZo.Utilitaire
 						
 						String destination = file.DirectoryName + "\\"+nomcompresse;
 						
-						// OpenOrCreate does not truncate an existing file.
-						FileStream fzip = new FileStream(destination, FileMode.OpenOrCreate);
+						FileStream fzip = new FileStream(destination, FileMode.Create);
 						try
 						{
 							ZipSecurizedArchive okfos = new ZipSecurizedArchive(fzip);
