@@ -59,9 +59,16 @@ namespace TemplateObjet
             return (T)obj;
         }
 
-        private static void Write(object obj, XmlWriter writer)
+        /// <summary>
+        /// Writes the document that ToXml gives, so that an override of ToXml is saved too.
+        /// </summary>
+        private void Write(XmlWriter writer)
         {
-            GetSerializer(obj.GetType()).Serialize(writer, obj);
+            using (XmlReader reader = XmlReader.Create(new StringReader(this.ToXml())))
+            {
+                reader.MoveToContent();
+                writer.WriteNode(reader, true);
+            }
         }
 
         private static string Serialize(object obj)
@@ -140,19 +147,19 @@ namespace TemplateObjet
         public void SaveAsXML(Stream s)
         {
             using (XmlWriter writer = XmlWriter.Create(s, new XmlWriterSettings { Indent = true, CloseOutput = false }))
-                Write(this, writer);
+                Write(writer);
         }
 
         public void SaveAsXML(TextWriter s)
         {
             using (XmlWriter writer = XmlWriter.Create(s, new XmlWriterSettings { Indent = true, CloseOutput = false }))
-                Write(this, writer);
+                Write(writer);
         }
 
         public void SaveToXmlFile(string Filename, Encoding Encoding)
         {
             using (XmlWriter writer = XmlWriter.Create(Filename, new XmlWriterSettings { Indent = true, Encoding = Encoding }))
-                Write(this, writer);
+                Write(writer);
         }
 
         public void SaveToXmlFile(string Filename)

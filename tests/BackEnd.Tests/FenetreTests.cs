@@ -213,22 +213,26 @@ namespace BackEnd.Tests
         {
             Ecran.Run(() =>
             {
-                var page = new TabForm();
+                var conteneur = new ConteneurTabForm();
+                Assert.Throws<ArgumentException>(() => ((System.Collections.IList)conteneur.TabForms).Add("pas une page"));
+                var page = new TabForm { Text = "Stock" };
+                conteneur.TabForms.Add(new TabForm { Text = "Clients" });
+                conteneur.TabForms.Add(page);
                 var f = new VFormFlottante(page);
                 f.Show();
                 Pump();
                 Assert.Same(f, page.Parent);
-                Assert.Equal(new Rectangle(8, 4, f.DisplayRectangle.Width - 16, f.DisplayRectangle.Height - 12), page.Bounds);
+                Assert.Equal(new Rectangle(8, 4, 212, 254), page.Bounds);
                 f.ClientSize = new Size(400, 300);
                 Pump();
                 Assert.Equal(new Rectangle(8, 4, 384, 288), page.Bounds);
+                page.Encrage();
                 f.Kill();
+                var onglets = conteneur.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>().ToList();
+                Assert.Equal(new[] { "Clients", "Stock" }, onglets.Select(o => o.Text));
+                Assert.Same(onglets[1], page.Parent);
+                Assert.All(onglets, o => Assert.Single(o.Controls));
 
-                var conteneur = new ConteneurTabForm();
-                Assert.Throws<ArgumentException>(() => ((System.Collections.IList)conteneur.TabForms).Add("pas une page"));
-                var a = new TabForm();
-                conteneur.TabForms.Add(a);
-                Assert.Same(conteneur, a.ConteneurTabForm);
                 var b = new TabForm();
                 conteneur.TabForms[0] = b;
                 Assert.Same(conteneur, b.ConteneurTabForm);

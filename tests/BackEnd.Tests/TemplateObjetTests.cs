@@ -19,7 +19,10 @@ namespace BackEnd.Tests
             var confort = new UserConfortXML();
             confort.UserConfort.SauvParam("Largeur", 640);
             confort.UserConfort.SauvParam("Titre", "Clients");
-            UserConfortXML read = SerializableXml<UserConfortXML>.LoadFromXML(confort.ToXml());
+            string file = Path.GetTempFileName();
+            confort.SaveToXmlFile(file);
+            UserConfortXML read = SerializableXml<UserConfortXML>.LoadFromXmlFile(file);
+            File.Delete(file);
             Assert.Equal(640, read.UserConfort.LoadParam("Largeur", 0));
             Assert.Equal("Clients", read.UserConfort.LoadParam("Titre", ""));
         }

@@ -9,20 +9,21 @@ namespace ObnoTor.FormFlottante
     {
         public ConteneurTabForm ConteneurTabForm { get; set; }
 
+        private TabPage _Onglet;
+
         /// <summary>
-        /// Docks the page into its container, on a tab of its own.
+        /// Docks the page into its container, on its own tab (made the first time).
         /// </summary>
         public void Encrage()
         {
             if (ConteneurTabForm == null) return;
-            TabPage page = Parent as TabPage;
-            if (page == null || page.Parent != ConteneurTabForm.Onglets)
+            if (_Onglet == null || _Onglet.Parent != ConteneurTabForm.Onglets)
             {
-                page = new TabPage(Text);
-                ConteneurTabForm.Onglets.TabPages.Add(page);
+                _Onglet = new TabPage(Text);
+                ConteneurTabForm.Onglets.TabPages.Add(_Onglet);
             }
             Dock = DockStyle.Fill;
-            page.Controls.Add(this);
+            _Onglet.Controls.Add(this);
         }
 
         /// <summary>

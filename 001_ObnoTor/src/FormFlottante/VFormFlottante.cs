@@ -32,7 +32,13 @@ namespace ObnoTor.FormFlottante
             //
             //This call is required by the Windows Form Designer.
             this.InitializeComponent();
-            if (TabForm != null) { this.Controls.Add(TabForm); this.VFormFlottante_SizeChanged(this, EventArgs.Empty); }
+            // The page leaves the Fill docking of its tab, so that the margins below apply.
+            if (TabForm != null)
+            {
+                TabForm.Dock = DockStyle.None;
+                this.Controls.Add(TabForm);
+                this.VFormFlottante_SizeChanged(this, EventArgs.Empty);
+            }
         }
 
         //

@@ -48,7 +48,7 @@ namespace ImportationClient.Client
             System.Threading.Thread.CurrentThread.CurrentCulture = formatFrancais;
             System.Threading.Thread.CurrentThread.CurrentUICulture = formatFrancais;
             Instructions _LstResultIns = null;
-            using (StreamReader Reader = new StreamReader(Url, Common.ParseEncoding(Param.ParamClient.Encoding)))
+            using (StreamReader Reader = new StreamReader(Url, _Encoding(Param.ParamClient.Encoding)))
             {
                 // Progress is measured in bytes against the file length.
                 Step.PrepareData((double)Reader.BaseStream.Length)
