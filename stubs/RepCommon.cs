@@ -42,18 +42,12 @@ namespace RepCommon
     /// </summary>
     public class Comportement
     {
-        public readonly Dictionary<string, TypeRW> Columns = new Dictionary<string, TypeRW>();
-        public TypeRW Default = TypeRW.Select;
-
         public void ForceAll(TypeRW rw)
         {
-            Default = rw;
-            Columns.Clear();
         }
 
         public void Force(TypeRW rw, params string[] columns)
         {
-            foreach (string c in columns) Columns[c] = rw;
         }
     }
 
@@ -64,12 +58,10 @@ namespace RepCommon
     {
         public readonly Comportement Comportement = new Comportement();
         public readonly TRefTable Table;
-        public readonly TClassTable Parent;
         private readonly Dictionary<string, object> _Values = new Dictionary<string, object>();
 
         public TClassTable(TClassTable parent, TRefTable table)
         {
-            Parent = parent;
             Table = table;
         }
 

@@ -19,8 +19,6 @@ namespace logger
         public string Step;
         public object StepArgs;
 
-        public TimeSpan Elapsed { get { return new TimeSpan(DateTime.UtcNow.Ticks - StartTime); } }
-
         /// <summary>
         /// Ends the process once; later calls do nothing.
         /// </summary>

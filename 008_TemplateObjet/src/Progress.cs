@@ -67,8 +67,6 @@ namespace TemplateObjet
         private int _CurrentStep;
         private int _GeneralProgression;
 
-        public int GeneralProgression { get { return _GeneralProgression; } }
-
         public ProgressData this[int i] { get { return _Steps[i]; } }
 
         public void AddStep(ProgressStep step)

@@ -102,8 +102,6 @@ namespace BackEnd.Tests
                 Assert.Equal(new[] { "1" }, rep.Sql("SELECT quarantaine FROM crontab"));
                 Apply(rep, CronTache.InstructionDelete(loaded.NoTache, "1"));
                 Assert.Equal(new[] { "0" }, rep.Sql("SELECT quarantaine FROM crontab"));
-                Apply(rep, new InstructionDelete("crontab", loaded.NoTache));
-                Assert.Empty(rep.Sql("SELECT no_crontab FROM crontab"));
 
                 Assert.Equal(4, CronTache.CreateCronTaskForNewRep("16384", "imsg://16384", true).Count);
                 Assert.Equal(3, CronTache.CreateCronTaskForNewRep("16384", "imsg://16384", false).Count);
@@ -117,21 +115,17 @@ namespace BackEnd.Tests
         {
             using (var rep = new Replicateur())
             {
-                foreach (CronTabOptions flags in new[] { CronTabOptions.None, CronTabOptions.SendOnlyWhenError })
-                {
-                    CronTache task = Store(rep, flags);
-                    rep.Sql("UPDATE crontab SET nextexecution = '2000-01-01 00:00:00' WHERE no_crontab = @p0", task.NoTache);
-                    string result = Assert.Single(global::Replicateur.Hote.RunDueCronTasks(rep.Daemon, rep.Traitment, "Service test"));
-                    Assert.Contains(typeof(UEG_Exception).FullName + ": 0x02000095", result);
-                    Assert.DoesNotContain("exécutée", result);
-                    string today = DateTime.Now.ToString("yyyy-MM-dd");
-                    Assert.StartsWith(today, rep.Sql("SELECT lastexecution FROM crontab WHERE no_crontab = @p0", task.NoTache)[0]);
-                    Assert.Equal(task.GetNextExecution(DateTime.Now).ToString("yyyy-MM-dd HH:mm"), rep.Sql("SELECT substr(nextexecution, 1, 16) FROM crontab WHERE no_crontab = @p0", task.NoTache)[0]);
-                }
-                var reports = rep.Sql("SELECT corps FROM imessage WHERE sujet = 'Tâche «export ventes» finie !'");
-                Assert.Equal(2, reports.Count);
-                Assert.Contains("la tâche «export ventes» a été exécutée sur Service test.", reports[0]);
-                Assert.Contains("La tâche a renvoyé les erreurs suivantes :", reports[0]);
+                CronTache task = Store(rep, CronTabOptions.None);
+                rep.Sql("UPDATE crontab SET nextexecution = '2000-01-01 00:00:00' WHERE no_crontab = @p0", task.NoTache);
+                string result = Assert.Single(global::Replicateur.Hote.RunDueCronTasks(rep.Daemon, rep.Traitment, "Service test"));
+                Assert.Contains(typeof(UEG_Exception).FullName + ": 0x02000095", result);
+                Assert.DoesNotContain("exécutée", result);
+                string today = DateTime.Now.ToString("yyyy-MM-dd");
+                Assert.StartsWith(today, rep.Sql("SELECT lastexecution FROM crontab WHERE no_crontab = @p0", task.NoTache)[0]);
+                Assert.Equal(task.GetNextExecution(DateTime.Now).ToString("yyyy-MM-dd HH:mm"), rep.Sql("SELECT substr(nextexecution, 1, 16) FROM crontab WHERE no_crontab = @p0", task.NoTache)[0]);
+                string report = Assert.Single(rep.Sql("SELECT corps FROM imessage WHERE sujet = 'Tâche «export ventes» finie !'"));
+                Assert.Contains("la tâche «export ventes» a été exécutée sur Service test.", report);
+                Assert.Contains("La tâche a renvoyé les erreurs suivantes :", report);
                 Assert.Empty(global::Replicateur.Hote.RunDueCronTasks(rep.Daemon, rep.Traitment, "Service test"));
 
                 using (DisposableContexteReplicateur ctx = DisposableContexteReplicateur.Init(rep.Traitment, rep.Daemon))

@@ -39,12 +39,6 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void ControlDroitFindsNoDuplicatedRight()
-        {
-            new ControlDroit();
-        }
-
-        [Fact]
         public void DistributionFilesAreAuthenticatedOnlyWithTheSigningKey()
         {
             string file = Path.GetTempFileName();

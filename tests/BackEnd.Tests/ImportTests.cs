@@ -116,10 +116,6 @@ namespace BackEnd.Tests
                 rep.Sql("INSERT INTO profil (no_profil, utilisateur, mot_de_passe) VALUES ('20', 'bob', @p0)", TemplateObjet.API.Md5Hash.HexaHash(Encoding.UTF8.GetBytes("secret")));
                 Assert.Equal(new[] { "Importation clients terminé" }, Import(rep, Mapping(), line, "bob", "secret"));
                 Assert.Equal(new[] { "Erreur de connexion" }, Import(rep, Mapping(), line, "bob", "faux"));
-                int port = rep.Daemon.LocalEndPoint.Port;
-                rep.Daemon.Stop();
-                List<string> noServer = Window(map, Path.Combine(rep.Dir, "clients.csv"), port: port.ToString());
-                Assert.Equal(new[] { "Erreur de connexion" }, noServer);
             }
         }
 

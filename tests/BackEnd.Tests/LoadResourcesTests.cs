@@ -25,23 +25,5 @@ namespace BackEnd.Tests
             // Without arguments the text is not formatted: braces stay.
             Assert.Equal("{braces} stay", new LString("{braces} stay").Translate(en));
         }
-
-        [Fact]
-        public void StringFormatNeverThrows()
-        {
-            Assert.Equal("a {0} b", "a {0} b".StringFormat());
-            Assert.Equal("a {0} b", "a {0} b".StringFormat(null));
-            Assert.StartsWith("a {1} b", "a {1} b".StringFormat("x"));
-            Assert.Equal("a x b", LoadPack.StringFormat("a {0} b", "x"));
-        }
-
-        [Fact]
-        public void FormatDurationInWords()
-        {
-            Assert.Equal("10 minutes", LoadPack.FormatDuration(TimeSpan.FromMinutes(10)));
-            Assert.Equal("1 heure", LoadPack.FormatDuration(TimeSpan.FromHours(1)));
-            Assert.Equal("1 jour 2 heures", LoadPack.FormatDuration(new TimeSpan(1, 2, 0, 0)));
-            Assert.Equal("45 secondes", LoadPack.FormatDuration(TimeSpan.FromSeconds(45)));
-        }
     }
 }

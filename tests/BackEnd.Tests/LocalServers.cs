@@ -46,10 +46,6 @@ namespace BackEnd.Tests
     {
         private readonly TcpListener _Listener = new TcpListener(IPAddress.Loopback, 0);
         public readonly List<string> Messages = new List<string>();
-        /// <summary>
-        /// Recipients refused with a 550 answer.
-        /// </summary>
-        public bool RefuseRecipients;
 
         public int Port { get { return ((IPEndPoint)_Listener.LocalEndpoint).Port; } }
 
@@ -80,7 +76,6 @@ namespace BackEnd.Tests
             {
                 string verb = line.Split(' ')[0].ToUpperInvariant();
                 if (verb == "QUIT") { writer.WriteLine("221 bye"); return; }
-                if (verb == "RCPT" && RefuseRecipients) { writer.WriteLine("550 5.1.1 mailbox unavailable"); continue; }
                 if (verb != "DATA") { writer.WriteLine("250 OK"); continue; }
                 writer.WriteLine("354 end with .");
                 var data = new StringBuilder();

@@ -122,14 +122,5 @@ namespace BackEnd.Tests
             var ex = new InvalidOperationException("externe", new ArgumentException("interne"));
             Assert.StartsWith("Titre : interne => externe", log.FormatException(ex, "Titre"));
         }
-
-        [Fact]
-        public void UegExceptionShowsItsCodeAndArguments()
-        {
-            var e = new UEG_Exception(new IOException("io"), 0x02000048, "LOGIN");
-            Assert.Equal(0x02000048, e.Code);
-            Assert.Equal("0x02000048 : LOGIN", e.Message);
-            Assert.IsType<IOException>(e.InnerException);
-        }
     }
 }

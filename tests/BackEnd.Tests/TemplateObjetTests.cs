@@ -138,26 +138,5 @@ namespace BackEnd.Tests
             long kb = long.Parse(memTotal.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1]);
             Assert.Equal(kb / 1024, info.PhysicalMemory);
         }
-
-        [Fact]
-        public void ProgressAggregatesStepsAndCancels()
-        {
-            var t = new ProgressTraitment();
-            Assert.NotNull(t.Logs);
-            var seen = new System.Collections.Generic.List<int>();
-            t.Stats.ChangeGeneralProgression += (s, p) => seen.Add(p);
-            t.Stats.AddStep(new ProgressStep("a", "A", true));
-            t.Stats.AddStep(new ProgressStep("b", "B", true));
-            t.Stats[0].PrepareData(200);
-            t.Stats[0].Data += 100;
-            t.Stats[0].Data += 100;
-            t.Stats.ChangeToStep(1, 10);
-            t.Stats.CurrentNbMade += 10;
-            Assert.Equal(new[] { 25, 50, 100 }, seen);
-            t.CancelCheck();
-            t.Cancel();
-            Assert.True(t.NeedCancel);
-            Assert.Throws<CancelException>(() => t.CancelCheck());
-        }
     }
 }

@@ -175,22 +175,14 @@ namespace NetworkLayer.Comm
 
       public static string GetRemoteHostIP(Socket sock)
       {
-         try
-         {
-            IPEndPoint ep = sock == null ? null : sock.RemoteEndPoint as IPEndPoint;
-            return ep == null ? "" : ep.Address.ToString();
-         }
-         catch (Exception) { return ""; }
+         IPEndPoint ep = VNWNetworks.RemoteEndPoint(sock);
+         return ep == null ? "" : ep.Address.ToString();
       }
 
       public static int GetRemoteHostPort(Socket sock)
       {
-         try
-         {
-            IPEndPoint ep = sock == null ? null : sock.RemoteEndPoint as IPEndPoint;
-            return ep == null ? 0 : ep.Port;
-         }
-         catch (Exception) { return 0; }
+         IPEndPoint ep = VNWNetworks.RemoteEndPoint(sock);
+         return ep == null ? 0 : ep.Port;
       }
 
       /// <summary>

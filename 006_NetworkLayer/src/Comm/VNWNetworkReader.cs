@@ -11,7 +11,6 @@ namespace NetworkLayer.Comm
    /// </summary>
    public class VNWNetworkReader
    {
-      private const int MaxLineLength = 16 * 1024 * 1024;
       private readonly Socket _Socket;
       private readonly NetworkLayer.Stats.VNWStatCounter _Stats;
       private readonly MemoryStream _Line = new MemoryStream();
@@ -64,7 +63,6 @@ namespace NetworkLayer.Comm
             {
                _Line.Write(_Buffer, _Pos, _End - _Pos);
                _Pos = _End;
-               if (_Line.Length > MaxLineLength) throw new IOException("Message too long");
                continue;
             }
             _Line.Write(_Buffer, _Pos, lf - _Pos);

@@ -40,14 +40,19 @@ namespace NetworkLayer.Comm
       /// </summary>
       public static string FormatIP(Socket sock)
       {
-         try
-         {
-            IPEndPoint ep = sock == null ? null : sock.RemoteEndPoint as IPEndPoint;
-            if (ep == null) return "";
-            if (ep.AddressFamily == AddressFamily.InterNetworkV6) return "[" + ep.Address + "]:" + ep.Port;
-            return ep.Address + ":" + ep.Port;
-         }
-         catch (Exception) { return ""; }
+         IPEndPoint ep = RemoteEndPoint(sock);
+         if (ep == null) return "";
+         if (ep.AddressFamily == AddressFamily.InterNetworkV6) return "[" + ep.Address + "]:" + ep.Port;
+         return ep.Address + ":" + ep.Port;
+      }
+
+      /// <summary>
+      /// Remote end of a socket; null when there is none or the socket is closed.
+      /// </summary>
+      internal static IPEndPoint RemoteEndPoint(Socket sock)
+      {
+         try { return sock == null ? null : sock.RemoteEndPoint as IPEndPoint; }
+         catch (Exception) { return null; }
       }
 
       /// <summary>

@@ -39,13 +39,11 @@ namespace NetworkLayer.Stats
    /// </summary>
    public class VNWLinkDuplexStats
    {
-      public readonly string LinkName;
       public readonly VNWStatCounter Receive;
       public readonly VNWStatCounter Send;
 
       public VNWLinkDuplexStats(VNWDaemonStats parent, string linkName)
       {
-         LinkName = linkName;
          Receive = new VNWStatCounter(parent == null ? null : parent.Receive);
          Send = new VNWStatCounter(parent == null ? null : parent.Send);
       }

@@ -1,5 +1,3 @@
-using System.Drawing;
-
 namespace TemplateObjet.API
 {
     /// <summary>
@@ -7,6 +5,5 @@ namespace TemplateObjet.API
     /// </summary>
     public class Polygon
     {
-        public PointF[] Points;
     }
 }

@@ -5,14 +5,5 @@ namespace NetworkLayer.Utilitaires.MailClients
    /// </summary>
    public class Mail
    {
-      /// <summary>
-      /// Identifier of the mail on its server.
-      /// </summary>
-      public string ServerId;
-      public long Size;
-      /// <summary>
-      /// Raw content, once retrieved.
-      /// </summary>
-      public string Content;
    }
 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Globalization;
 using System.Windows.Forms;
 
 namespace VegaControl
@@ -66,23 +65,6 @@ namespace VegaControl
     /// </summary>
     public class PourcentageConverter : TypeConverter
     {
-        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
-        {
-            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
-        }
-
-        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-        {
-            string s = value as string;
-            if (s == null) return base.ConvertFrom(context, culture, value);
-            return double.Parse(s.Replace("%", "").Trim(), culture ?? CultureInfo.CurrentCulture) / 100.0;
-        }
-
-        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
-        {
-            if (destinationType != typeof(string) || !(value is double)) return base.ConvertTo(context, culture, value, destinationType);
-            return ((double)value * 100).ToString("0.##", culture ?? CultureInfo.CurrentCulture) + " %";
-        }
     }
 
     /// <summary>
