@@ -8,17 +8,32 @@ namespace ObnoTor
     /// </summary>
     public class WindowsManager
     {
-        public static WindowsManager Manager { get; } = new WindowsManager();
-
+        #region Variables privées
+        private static readonly WindowsManager _Manager = new WindowsManager();
         private Form _MainWindow;
+        #endregion
+
+        #region Propriétés
+        public static WindowsManager Manager
+        {
+            get { return WindowsManager._Manager; }
+        }
 
         /// <summary>
         /// The main window: the one set by the program, else the first window opened.
         /// </summary>
         public Form MainWindow
         {
-            get { return _MainWindow ?? (Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null); }
-            set { _MainWindow = value; }
+            get
+            {
+                if (this._MainWindow != null)
+                    return this._MainWindow;
+                if (Application.OpenForms.Count > 0)
+                    return Application.OpenForms[0];
+                return null;
+            }
+            set { this._MainWindow = value; }
         }
+        #endregion
     }
 }

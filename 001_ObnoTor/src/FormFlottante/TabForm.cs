@@ -7,23 +7,34 @@ namespace ObnoTor.FormFlottante
     /// </summary>
     public class TabForm : UserControl
     {
-        public ConteneurTabForm ConteneurTabForm { get; set; }
-
+        #region Variables privées
+        private ConteneurTabForm _ConteneurTabForm;
         private TabPage _Onglet;
+        #endregion
 
+        #region Propriétés
+        public ConteneurTabForm ConteneurTabForm
+        {
+            get { return this._ConteneurTabForm; }
+            set { this._ConteneurTabForm = value; }
+        }
+        #endregion
+
+        #region Methods
         /// <summary>
         /// Docks the page into its container, on its own tab (made the first time).
         /// </summary>
         public void Encrage()
         {
-            if (ConteneurTabForm == null) return;
-            if (_Onglet == null || _Onglet.Parent != ConteneurTabForm.Onglets)
+            if (this._ConteneurTabForm == null)
+                return;
+            if (this._Onglet == null || this._Onglet.Parent != this._ConteneurTabForm.Onglets)
             {
-                _Onglet = new TabPage(Text);
-                ConteneurTabForm.Onglets.TabPages.Add(_Onglet);
+                this._Onglet = new TabPage(this.Text);
+                this._ConteneurTabForm.Onglets.TabPages.Add(this._Onglet);
             }
-            Dock = DockStyle.Fill;
-            _Onglet.Controls.Add(this);
+            this.Dock = DockStyle.Fill;
+            this._Onglet.Controls.Add(this);
         }
 
         /// <summary>
@@ -32,6 +43,7 @@ namespace ObnoTor.FormFlottante
         public virtual void OnPluginInserted(VForm host)
         {
         }
+        #endregion
     }
 
     /// <summary>
@@ -39,14 +51,25 @@ namespace ObnoTor.FormFlottante
     /// </summary>
     public class ConteneurTabForm : UserControl
     {
-        internal readonly TabControl Onglets = new TabControl { Dock = DockStyle.Fill };
+        #region Variables privées
+        internal readonly TabControl Onglets = new TabControl();
+        private readonly TabForms _TabForms;
+        #endregion
 
-        public TabForms TabForms { get; }
-
+        #region Constructeur
         public ConteneurTabForm()
         {
-            TabForms = new TabForms(this);
-            Controls.Add(Onglets);
+            this._TabForms = new TabForms(this);
+            this.Onglets.Dock = DockStyle.Fill;
+            this.Controls.Add(this.Onglets);
         }
+        #endregion
+
+        #region Propriétés
+        public TabForms TabForms
+        {
+            get { return this._TabForms; }
+        }
+        #endregion
     }
 }

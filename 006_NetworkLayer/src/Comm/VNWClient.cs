@@ -15,31 +15,34 @@ namespace NetworkLayer.Comm
       private VNWNetworkReader _Reader;
       private int _PacketsNoCtrlReceived;
 
-      public delegate void PacketReceivedEventHandler(VNWClient client, VNWPacket packet);
+      public delegate void PacketReceivedEventHandler( VNWClient client, VNWPacket packet);
 
       /// <summary>
       /// Raised for a packet that is not the answer being waited for (a planned packet).
       /// </summary>
       public event PacketReceivedEventHandler PacketReceived;
 
-      public bool Online { get { return _Socket != null; } }
+      public bool Online
+      {
+         get { return this._Socket != null; }
+      }
 
-      public void Connect(string host, int port)
+      public void Connect( string host, int port)
       {
          TcpClient tcp = new TcpClient();
          tcp.NoDelay = true;
-         tcp.Connect(host, port);
-         _Socket = tcp.Client;
-         NetStream = new VNWNetStream(this);
-         _Reader = new VNWNetworkReader(_Socket, _StatsCollector.Receive, null);
+         tcp.Connect( host, port);
+         this._Socket = tcp.Client;
+         this.NetStream = new VNWNetStream( this);
+         this._Reader = new VNWNetworkReader( this._Socket, this._StatsCollector.Receive, null);
       }
 
-      public void Send(VNWPacket packet)
+      public void Send( VNWPacket packet)
       {
-         lock (NetStream.WriteSocketAccessSyncObj)
+         lock (this.NetStream.WriteSocketAccessSyncObj)
          {
-            packet.Export(NetStream, _EndPointCaps);
-            NetStream.Flush();
+            packet.Export( this.NetStream, this._EndPointCaps);
+            this.NetStream.Flush();
          }
       }
 
@@ -50,19 +53,21 @@ namespace NetworkLayer.Comm
       {
          while (true)
          {
-            string line = _Reader.ReadNetwork();
-            if ((_EndPointCaps.ProtocolFlags & VNWCapabilities.PacketOptions.NP) == VNWCapabilities.PacketOptions.NP)
+            string line = this._Reader.ReadNetwork();
+            if ((this._EndPointCaps.ProtocolFlags & VNWCapabilities.PacketOptions.NP) == VNWCapabilities.PacketOptions.NP)
             {
-               int no = int.Parse(line.Substring(0, 2), NumberStyles.HexNumber);
-               if (no != _PacketsNoCtrlReceived) throw new IOException("Perte de paquets détectée");
-               _PacketsNoCtrlReceived = (_PacketsNoCtrlReceived + 1) & 0xFF;
-               line = line.Substring(2);
+               int no = int.Parse( line.Substring( 0, 2), NumberStyles.HexNumber);
+               if (no != this._PacketsNoCtrlReceived)
+                  throw new IOException( "Perte de paquets détectée");
+               this._PacketsNoCtrlReceived = (this._PacketsNoCtrlReceived + 1) & 0xFF;
+               line = line.Substring( 2);
             }
-            VNWPacket p = VNWPacket.BuildFromNetworkMsg(_EndPointCaps, line);
-            if (p == null) continue;
+            VNWPacket p = VNWPacket.BuildFromNetworkMsg( this._EndPointCaps, line);
+            if (p == null)
+               continue;
             if (p.Type == VNWTypePacket.ProtocolOptionsChanged)
             {
-               _EndPointCaps.ProtocolFlags = (VNWCapabilities.PacketOptions)Enum.Parse(typeof(VNWCapabilities.PacketOptions), p.Query);
+               this._EndPointCaps.ProtocolFlags = (VNWCapabilities.PacketOptions) Enum.Parse( typeof( VNWCapabilities.PacketOptions), p.Query);
                continue;
             }
             return p;
@@ -72,15 +77,17 @@ namespace NetworkLayer.Comm
       /// <summary>
       /// Sends a query and returns its answer or the daemon's error packet.
       /// </summary>
-      public VNWPacket Ask(VNWPacket query)
+      public VNWPacket Ask( VNWPacket query)
       {
-         Send(query);
+         this.Send( query);
          while (true)
          {
-            VNWPacket p = Receive();
-            if (p.Type == VNWTypePacket.Error || (p.Type == VNWTypePacket.Answer && p.Query == query.Query)) return p;
-            PacketReceivedEventHandler handler = PacketReceived;
-            if (handler != null) handler(this, p);
+            VNWPacket p = this.Receive();
+            if (p.Type == VNWTypePacket.Error || (p.Type == VNWTypePacket.Answer && p.Query == query.Query))
+               return p;
+            PacketReceivedEventHandler handler = this.PacketReceived;
+            if (handler != null)
+               handler( this, p);
          }
       }
    }

@@ -13,7 +13,8 @@ namespace NetworkLayer.Comm
    /// </summary>
    public class VNWServerFullException : Exception
    {
-      public VNWServerFullException() : base(LoadResources.LoadPack.Translate("Serveur plein"))
+      public VNWServerFullException()
+         : base( LoadResources.LoadPack.Translate( "Serveur plein"))
       {
       }
    }
@@ -25,19 +26,26 @@ namespace NetworkLayer.Comm
    {
       private readonly Dictionary<string, IVNWQuery> _Queries = new Dictionary<string, IVNWQuery>();
 
-      public IVNWQuery this[string name]
+      public IVNWQuery this[ string name]
       {
          get
          {
             IVNWQuery q;
-            lock (_Queries)
-               return name != null && _Queries.TryGetValue(name, out q) ? q : null;
+            lock (this._Queries)
+            {
+               if (name != null && this._Queries.TryGetValue( name, out q))
+                  return q;
+               return null;
+            }
          }
       }
 
-      public void Add(string name, IVNWQuery query)
+      public void Add( string name, IVNWQuery query)
       {
-         lock (_Queries) _Queries[name] = query;
+         lock (this._Queries)
+         {
+            this._Queries[ name] = query;
+         }
       }
    }
 
@@ -64,7 +72,7 @@ namespace NetworkLayer.Comm
 
       public VNWDaemon()
       {
-         Logs = logger.ULog.AppLog.CreateLog("daemon");
+         this.Logs = logger.ULog.AppLog.CreateLog( "daemon");
       }
 
       /// <summary>
@@ -72,49 +80,69 @@ namespace NetworkLayer.Comm
       /// </summary>
       public IPEndPoint LocalEndPoint
       {
-         get { lock (_Listeners) return _Listeners.Count > 0 ? (IPEndPoint)_Listeners[0].LocalEndpoint : null; }
+         get
+         {
+            lock (this._Listeners)
+            {
+               if (this._Listeners.Count > 0)
+                  return (IPEndPoint) this._Listeners[ 0].LocalEndpoint;
+               return null;
+            }
+         }
       }
 
       public VNWSlot[] Slots
       {
-         get { lock (_Slots) return _Slots.ToArray(); }
+         get
+         {
+            lock (this._Slots)
+            {
+               return this._Slots.ToArray();
+            }
+         }
       }
 
       /// <summary>
       /// Listens on the address given and serves each accepted connection on its own thread.
       /// </summary>
-      public void Start(IPEndPoint ep)
+      public void Start( IPEndPoint ep)
       {
-         TcpListener listener = new TcpListener(ep);
+         TcpListener listener = new TcpListener( ep);
          listener.Start();
          int listenerId;
-         lock (_Listeners)
+         lock (this._Listeners)
          {
-            listenerId = _Listeners.Count;
-            _Listeners.Add(listener);
+            listenerId = this._Listeners.Count;
+            this._Listeners.Add( listener);
          }
-         Thread accept = new Thread(() => AcceptLoop(listener, listenerId));
+         Thread accept = new Thread( () => this.AcceptLoop( listener, listenerId));
          accept.IsBackground = true;
          accept.Name = "Accept " + ep;
          accept.Start();
       }
 
-      private void AcceptLoop(TcpListener listener, int listenerId)
+      private void AcceptLoop( TcpListener listener, int listenerId)
       {
          while (true)
          {
             Socket s;
-            try { s = listener.AcceptSocket(); }
-            catch (Exception) { return; }
             try
             {
-               VNWSlot slot = new VNWSlot(this, s, new NetworkStream(s, false), null);
+               s = listener.AcceptSocket();
+            }
+            catch (Exception)
+            {
+               return;
+            }
+            try
+            {
+               VNWSlot slot = new VNWSlot( this, s, new NetworkStream( s, false), null);
                slot._ListenerId = listenerId;
                slot.Start();
             }
             catch (Exception e)
             {
-               Logs.Error(e);
+               this.Logs.Error( e);
                s.Close();
             }
          }
@@ -125,30 +153,35 @@ namespace NetworkLayer.Comm
       /// </summary>
       public virtual void Stop()
       {
-         lock (_Listeners)
+         lock (this._Listeners)
          {
-            foreach (TcpListener l in _Listeners) l.Stop();
-            _Listeners.Clear();
+            foreach (TcpListener l in this._Listeners)
+               l.Stop();
+            this._Listeners.Clear();
          }
-         foreach (VNWSlot slot in Slots)
+         foreach (VNWSlot slot in this.Slots)
          {
             slot.Close();
-            slot.WaitForTermination(5000);
+            slot.WaitForTermination( 5000);
          }
       }
 
-      internal void AttachSlot(VNWSlot slot)
+      internal void AttachSlot( VNWSlot slot)
       {
-         lock (_Slots)
+         lock (this._Slots)
          {
-            if (_Slots.Count >= MaxSlots) throw new VNWServerFullException();
-            _Slots.Add(slot);
+            if (this._Slots.Count >= this.MaxSlots)
+               throw new VNWServerFullException();
+            this._Slots.Add( slot);
          }
       }
 
-      internal void DetachSlot(VNWSlot slot)
+      internal void DetachSlot( VNWSlot slot)
       {
-         lock (_Slots) _Slots.Remove(slot);
+         lock (this._Slots)
+         {
+            this._Slots.Remove( slot);
+         }
       }
 
       /// <summary>
@@ -163,36 +196,46 @@ namespace NetworkLayer.Comm
       /// Answer of the daemon to an incident on a slot: an error packet named after the action,
       /// with the query concerned.
       /// </summary>
-      public virtual VNWPacket AskActionMsg(VNWSlot slot, VNWDaemonAction action, VNWPacket request)
+      public virtual VNWPacket AskActionMsg( VNWSlot slot, VNWDaemonAction action, VNWPacket request)
       {
-         return new VNWPacket(VNWTypePacket.Error, action.ToString(), request == null ? null : request.Query);
+         return new VNWPacket( VNWTypePacket.Error, action.ToString(), request == null ? null : request.Query);
       }
 
-      public NetworkLayer.Stats.VNWDaemonStats GetStatAppropriateCollector(VNWTypeNetPath path)
+      public NetworkLayer.Stats.VNWDaemonStats GetStatAppropriateCollector( VNWTypeNetPath path)
       {
-         return _Stats[path];
+         return this._Stats[ path];
       }
 
-      public static string GetRemoteHostIP(Socket sock)
+      public static string GetRemoteHostIP( Socket sock)
       {
-         IPEndPoint ep = VNWNetworks.RemoteEndPoint(sock);
-         return ep == null ? "" : ep.Address.ToString();
+         IPEndPoint ep = VNWNetworks.RemoteEndPoint( sock);
+         if (ep == null)
+            return "";
+         return ep.Address.ToString();
       }
 
-      public static int GetRemoteHostPort(Socket sock)
+      public static int GetRemoteHostPort( Socket sock)
       {
-         IPEndPoint ep = VNWNetworks.RemoteEndPoint(sock);
-         return ep == null ? 0 : ep.Port;
+         IPEndPoint ep = VNWNetworks.RemoteEndPoint( sock);
+         if (ep == null)
+            return 0;
+         return ep.Port;
       }
 
       /// <summary>
       /// Name of the remote host, its address when it has none.
       /// </summary>
-      public string GetRemoteDNSName(Socket sock)
+      public string GetRemoteDNSName( Socket sock)
       {
-         string ip = GetRemoteHostIP(sock);
-         try { return Dns.GetHostEntry(ip).HostName ?? ip; }
-         catch (Exception) { return ip; }
+         string ip = GetRemoteHostIP( sock);
+         try
+         {
+            return Dns.GetHostEntry( ip).HostName ?? ip;
+         }
+         catch (Exception)
+         {
+            return ip;
+         }
       }
    }
 }

@@ -12,7 +12,7 @@ namespace NetworkLayer.Comm
 
       protected internal Socket _Socket;
       protected internal VNWCapabilities _EndPointCaps = new VNWCapabilities();
-      protected internal NetworkLayer.Stats.VNWLinkDuplexStats _StatsCollector = new NetworkLayer.Stats.VNWLinkDuplexStats(null, "");
+      protected internal NetworkLayer.Stats.VNWLinkDuplexStats _StatsCollector = new NetworkLayer.Stats.VNWLinkDuplexStats( null, "");
 
       public VNWNetStream NetStream { get; protected internal set; }
 
@@ -23,19 +23,25 @@ namespace NetworkLayer.Comm
       public virtual void Close()
       {
          Socket sock;
-         lock (_CloseSync)
+         lock (this._CloseSync)
          {
-            sock = _Socket;
-            _Socket = null;
+            sock = this._Socket;
+            this._Socket = null;
          }
          if (sock != null)
          {
-            try { sock.Shutdown(SocketShutdown.Both); }
-            catch (Exception) { }
+            try
+            {
+               sock.Shutdown( SocketShutdown.Both);
+            }
+            catch (Exception)
+            {
+            }
             sock.Close();
          }
-         VNWNetStream stream = NetStream;
-         if (stream != null) stream.Close();
+         VNWNetStream stream = this.NetStream;
+         if (stream != null)
+            stream.Close();
       }
    }
 }

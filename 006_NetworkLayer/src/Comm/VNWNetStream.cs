@@ -15,43 +15,78 @@ namespace NetworkLayer.Comm
       private readonly MemoryStream _Buffer = new MemoryStream();
       private bool _Closed;
 
-      public VNWNetStream(VNWEndPoint ep)
+      public VNWNetStream( VNWEndPoint ep)
       {
-         _EndPoint = ep;
+         this._EndPoint = ep;
       }
 
-      public override bool CanRead { get { return false; } }
-      public override bool CanSeek { get { return false; } }
-      public override bool CanWrite { get { return !_Closed; } }
-      public override long Length { get { throw new NotSupportedException(); } }
-      public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-
-      public override void Write(byte[] buffer, int offset, int count)
+      public override bool CanRead
       {
-         if (_Closed) throw new ObjectDisposedException(GetType().Name);
-         _Buffer.Write(buffer, offset, count);
+         get { return false; }
+      }
+
+      public override bool CanSeek
+      {
+         get { return false; }
+      }
+
+      public override bool CanWrite
+      {
+         get { return !this._Closed; }
+      }
+
+      public override long Length
+      {
+         get { throw new NotSupportedException(); }
+      }
+
+      public override long Position
+      {
+         get { throw new NotSupportedException(); }
+         set { throw new NotSupportedException(); }
+      }
+
+      public override void Write( byte[] buffer, int offset, int count)
+      {
+         if (this._Closed)
+            throw new ObjectDisposedException( this.GetType().Name);
+         this._Buffer.Write( buffer, offset, count);
       }
 
       public override void Flush()
       {
-         if (_Closed) throw new ObjectDisposedException(GetType().Name);
-         Socket sock = _EndPoint._Socket;
-         if (sock == null) throw new IOException("Socket closed");
-         int length = (int)_Buffer.Length;
-         if (length == 0) return;
-         sock.Send(_Buffer.GetBuffer(), 0, length, SocketFlags.None);
-         _Buffer.SetLength(0);
-         _EndPoint._StatsCollector.Send.Collect(length);
+         if (this._Closed)
+            throw new ObjectDisposedException( this.GetType().Name);
+         Socket sock = this._EndPoint._Socket;
+         if (sock == null)
+            throw new IOException( "Socket closed");
+         int length = (int) this._Buffer.Length;
+         if (length == 0)
+            return;
+         sock.Send( this._Buffer.GetBuffer(), 0, length, SocketFlags.None);
+         this._Buffer.SetLength( 0);
+         this._EndPoint._StatsCollector.Send.Collect( length);
       }
 
       public override void Close()
       {
-         _Closed = true;
+         this._Closed = true;
          base.Close();
       }
 
-      public override int Read(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
-      public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
-      public override void SetLength(long value) { throw new NotSupportedException(); }
+      public override int Read( byte[] buffer, int offset, int count)
+      {
+         throw new NotSupportedException();
+      }
+
+      public override long Seek( long offset, SeekOrigin origin)
+      {
+         throw new NotSupportedException();
+      }
+
+      public override void SetLength( long value)
+      {
+         throw new NotSupportedException();
+      }
    }
 }

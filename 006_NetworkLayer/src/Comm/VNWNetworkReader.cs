@@ -15,17 +15,18 @@ namespace NetworkLayer.Comm
       private readonly NetworkLayer.Stats.VNWStatCounter _Stats;
       private readonly MemoryStream _Line = new MemoryStream();
       private readonly byte[] _Buffer = new byte[8192];
-      private int _Pos, _End;
+      private int _Pos;
+      private int _End;
       private long _StalledSince;
 
-      public VNWNetworkReader(Socket sock, NetworkLayer.Stats.VNWStatCounter recvStats, byte[] injectBuffer)
+      public VNWNetworkReader( Socket sock, NetworkLayer.Stats.VNWStatCounter recvStats, byte[] injectBuffer)
       {
-         _Socket = sock;
-         _Stats = recvStats;
+         this._Socket = sock;
+         this._Stats = recvStats;
          if (injectBuffer != null)
          {
-            Array.Copy(injectBuffer, _Buffer, Math.Min(injectBuffer.Length, _Buffer.Length));
-            _End = Math.Min(injectBuffer.Length, _Buffer.Length);
+            Array.Copy( injectBuffer, this._Buffer, Math.Min( injectBuffer.Length, this._Buffer.Length));
+            this._End = Math.Min( injectBuffer.Length, this._Buffer.Length);
          }
       }
 
@@ -36,8 +37,10 @@ namespace NetworkLayer.Comm
       {
          get
          {
-            long since = System.Threading.Interlocked.Read(ref _StalledSince);
-            return since == 0 ? TimeSpan.Zero : new TimeSpan(DateTime.UtcNow.Ticks - since);
+            long since = System.Threading.Interlocked.Read( ref this._StalledSince);
+            if (since == 0)
+               return TimeSpan.Zero;
+            return new TimeSpan( DateTime.UtcNow.Ticks - since);
          }
       }
 
@@ -46,31 +49,35 @@ namespace NetworkLayer.Comm
       /// </summary>
       public string ReadNetwork()
       {
-         _Line.SetLength(0);
+         this._Line.SetLength( 0);
          while (true)
          {
-            if (_Pos >= _End)
+            if (this._Pos >= this._End)
             {
-               int n = _Socket.Receive(_Buffer);
-               if (n <= 0) throw new EndOfStreamException();
-               if (_Stats != null) _Stats.Collect(n);
-               _Pos = 0;
-               _End = n;
-               if (_Line.Length == 0) System.Threading.Interlocked.Exchange(ref _StalledSince, DateTime.UtcNow.Ticks);
+               int n = this._Socket.Receive( this._Buffer);
+               if (n <= 0)
+                  throw new EndOfStreamException();
+               if (this._Stats != null)
+                  this._Stats.Collect( n);
+               this._Pos = 0;
+               this._End = n;
+               if (this._Line.Length == 0)
+                  System.Threading.Interlocked.Exchange( ref this._StalledSince, DateTime.UtcNow.Ticks);
             }
-            int lf = Array.IndexOf(_Buffer, (byte)'\n', _Pos, _End - _Pos);
+            int lf = Array.IndexOf( this._Buffer, (byte) '\n', this._Pos, this._End - this._Pos);
             if (lf < 0)
             {
-               _Line.Write(_Buffer, _Pos, _End - _Pos);
-               _Pos = _End;
+               this._Line.Write( this._Buffer, this._Pos, this._End - this._Pos);
+               this._Pos = this._End;
                continue;
             }
-            _Line.Write(_Buffer, _Pos, lf - _Pos);
-            _Pos = lf + 1;
-            System.Threading.Interlocked.Exchange(ref _StalledSince, 0);
-            int length = (int)_Line.Length;
-            if (length > 0 && _Line.GetBuffer()[length - 1] == '\r') length--;
-            return Encoding.UTF8.GetString(_Line.GetBuffer(), 0, length);
+            this._Line.Write( this._Buffer, this._Pos, lf - this._Pos);
+            this._Pos = lf + 1;
+            System.Threading.Interlocked.Exchange( ref this._StalledSince, 0);
+            int length = (int) this._Line.Length;
+            if (length > 0 && this._Line.GetBuffer()[ length - 1] == '\r')
+               length--;
+            return Encoding.UTF8.GetString( this._Line.GetBuffer(), 0, length);
          }
       }
    }

@@ -16,43 +16,60 @@ namespace NetworkLayer.Comm
       public readonly IPAddress Network;
       public readonly IPAddress Mask;
 
-      public VNWNetworks(IPAddress network, IPAddress mask)
+      public VNWNetworks( IPAddress network, IPAddress mask)
       {
-         Network = network;
-         Mask = mask;
+         this.Network = network;
+         this.Mask = mask;
       }
 
       /// <summary>
       /// True when the address is in this network.
       /// </summary>
-      public bool AccessibleWithoutGateway(IPAddress addr)
+      public bool AccessibleWithoutGateway( IPAddress addr)
       {
-         if (addr.IsIPv4MappedToIPv6) addr = addr.MapToIPv4();
-         byte[] a = addr.GetAddressBytes(), n = Network.GetAddressBytes(), m = Mask.GetAddressBytes();
-         if (a.Length != n.Length || a.Length != m.Length) return false;
+         if (addr.IsIPv4MappedToIPv6)
+            addr = addr.MapToIPv4();
+         byte[] a = addr.GetAddressBytes();
+         byte[] n = this.Network.GetAddressBytes();
+         byte[] m = this.Mask.GetAddressBytes();
+         if (a.Length != n.Length || a.Length != m.Length)
+            return false;
          for (int i = 0; i < a.Length; i++)
-            if ((a[i] & m[i]) != (n[i] & m[i])) return false;
+         {
+            if ((a[ i] & m[ i]) != (n[ i] & m[ i]))
+               return false;
+         }
          return true;
       }
 
       /// <summary>
       /// "ip:port" of the remote end ("[ip]:port" in IPv6); "" when unknown.
       /// </summary>
-      public static string FormatIP(Socket sock)
+      public static string FormatIP( Socket sock)
       {
-         IPEndPoint ep = RemoteEndPoint(sock);
-         if (ep == null) return "";
-         if (ep.AddressFamily == AddressFamily.InterNetworkV6) return "[" + ep.Address + "]:" + ep.Port;
+         IPEndPoint ep = RemoteEndPoint( sock);
+         if (ep == null)
+            return "";
+         if (ep.AddressFamily == AddressFamily.InterNetworkV6)
+            return "[" + ep.Address + "]:" + ep.Port;
          return ep.Address + ":" + ep.Port;
       }
 
       /// <summary>
       /// Remote end of a socket; null when there is none or the socket is closed.
       /// </summary>
-      internal static IPEndPoint RemoteEndPoint(Socket sock)
+      internal static IPEndPoint RemoteEndPoint( Socket sock)
       {
-         try { return sock == null ? null : sock.RemoteEndPoint as IPEndPoint; }
-         catch (Exception) { return null; }
+         try
+         {
+            if (sock == null)
+               return null;
+            return sock.RemoteEndPoint as IPEndPoint;
+         }
+         catch (Exception)
+         {
+            return null;
+         }
       }
 
       /// <summary>
@@ -64,11 +81,17 @@ namespace NetworkLayer.Comm
          try
          {
             foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
+            {
                foreach (UnicastIPAddressInformation ua in nic.GetIPProperties().UnicastAddresses)
+               {
                   if (ua.Address.AddressFamily == AddressFamily.InterNetwork && ua.IPv4Mask != null)
-                     nets.Add(new VNWNetworks(ua.Address, ua.IPv4Mask));
+                     nets.Add( new VNWNetworks( ua.Address, ua.IPv4Mask));
+               }
+            }
          }
-         catch (Exception) { }
+         catch (Exception)
+         {
+         }
          return nets.ToArray();
       }
    }

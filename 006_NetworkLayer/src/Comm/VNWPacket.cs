@@ -45,81 +45,98 @@ namespace NetworkLayer.Comm
       public string Query { get; private set; }
       public string[] Args { get; private set; }
 
-      public VNWPacket(VNWTypePacket type, string query, params string[] args)
+      public VNWPacket( VNWTypePacket type, string query, params string[] args)
       {
-         Type = type;
-         Query = query;
-         Args = args ?? new string[0];
+         this.Type = type;
+         this.Query = query;
+         this.Args = args ?? new string[0];
       }
 
-      public static VNWPacket BuildProtocolChangeOptionsNotification(VNWCapabilities.PacketOptions options)
+      public static VNWPacket BuildProtocolChangeOptionsNotification( VNWCapabilities.PacketOptions options)
       {
-         return new VNWPacket(VNWTypePacket.ProtocolOptionsChanged, options.ToString());
+         return new VNWPacket( VNWTypePacket.ProtocolOptionsChanged, options.ToString());
       }
 
       /// <summary>
       /// Decodes a received line (counter already removed); null for an empty line (keep-alive),
       /// FormatException for a malformed one.
       /// </summary>
-      public static VNWPacket BuildFromNetworkMsg(VNWCapabilities caps, string msg)
+      public static VNWPacket BuildFromNetworkMsg( VNWCapabilities caps, string msg)
       {
-         if (string.IsNullOrEmpty(msg)) return null;
-         string[] fields = msg.Split('\t');
-         if (fields.Length < 2 || fields[0].Length != 1 || TypeChars.IndexOf(fields[0][0]) < 0)
-            throw new FormatException("Paquet mal formé : " + msg);
+         if (string.IsNullOrEmpty( msg))
+            return null;
+         string[] fields = msg.Split( '\t');
+         if (fields.Length < 2 || fields[ 0].Length != 1 || TypeChars.IndexOf( fields[ 0][ 0]) < 0)
+            throw new FormatException( "Paquet mal formé : " + msg);
          string[] args = new string[fields.Length - 2];
-         for (int i = 0; i < args.Length; i++) args[i] = Unescape(fields[i + 2]);
-         return new VNWPacket((VNWTypePacket)TypeChars.IndexOf(fields[0][0]), Unescape(fields[1]), args);
+         for (int i = 0; i < args.Length; i++)
+         {
+            args[ i] = Unescape( fields[ i + 2]);
+         }
+         return new VNWPacket( (VNWTypePacket) TypeChars.IndexOf( fields[ 0][ 0]), Unescape( fields[ 1]), args);
       }
 
       /// <summary>
       /// Writes the packet, numbered when the caps have NP; the caller flushes.
       /// </summary>
-      public void Export(Stream s, VNWCapabilities caps)
+      public void Export( Stream s, VNWCapabilities caps)
       {
          StringBuilder sb = new StringBuilder();
          if ((caps.ProtocolFlags & VNWCapabilities.PacketOptions.NP) == VNWCapabilities.PacketOptions.NP)
          {
-            sb.Append(caps._PacketsNoCtrlSent.ToString("X2"));
+            sb.Append( caps._PacketsNoCtrlSent.ToString( "X2"));
             caps._PacketsNoCtrlSent = (caps._PacketsNoCtrlSent + 1) & 0xFF;
          }
-         sb.Append(TypeChars[(int)Type]).Append('\t').Append(Escape(Query));
-         foreach (string arg in Args) sb.Append('\t').Append(Escape(arg));
-         sb.Append('\n');
-         byte[] data = Encoding.UTF8.GetBytes(sb.ToString());
-         s.Write(data, 0, data.Length);
+         sb.Append( TypeChars[ (int) this.Type]).Append( '\t').Append( Escape( this.Query));
+         foreach (string arg in this.Args)
+         {
+            sb.Append( '\t').Append( Escape( arg));
+         }
+         sb.Append( '\n');
+         byte[] data = Encoding.UTF8.GetBytes( sb.ToString());
+         s.Write( data, 0, data.Length);
       }
 
-      private static string Escape(string s)
+      private static string Escape( string s)
       {
-         if (s == null) return "\\0";
-         return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\r", "\\r").Replace("\n", "\\n");
+         if (s == null)
+            return "\\0";
+         return s.Replace( "\\", "\\\\").Replace( "\t", "\\t").Replace( "\r", "\\r").Replace( "\n", "\\n");
       }
 
-      private static string Unescape(string s)
+      private static string Unescape( string s)
       {
-         if (s == "\\0") return null;
-         if (s.IndexOf('\\') < 0) return s;
-         StringBuilder sb = new StringBuilder(s.Length);
+         if (s == "\\0")
+            return null;
+         if (s.IndexOf( '\\') < 0)
+            return s;
+         StringBuilder sb = new StringBuilder( s.Length);
          for (int i = 0; i < s.Length; i++)
          {
-            char c = s[i];
+            char c = s[ i];
             if (c == '\\' && i + 1 < s.Length)
             {
-               c = s[++i];
-               if (c == 't') c = '\t';
-               else if (c == 'r') c = '\r';
-               else if (c == 'n') c = '\n';
-               else if (c != '\\') throw new FormatException("Séquence d'échappement inconnue : \\" + c);
+               i++;
+               c = s[ i];
+               if (c == 't')
+                  c = '\t';
+               else if (c == 'r')
+                  c = '\r';
+               else if (c == 'n')
+                  c = '\n';
+               else if (c != '\\')
+                  throw new FormatException( "Séquence d'échappement inconnue : \\" + c);
             }
-            sb.Append(c);
+            sb.Append( c);
          }
          return sb.ToString();
       }
 
       public override string ToString()
       {
-         return Type + " " + Query + (Args.Length > 0 ? " " + string.Join(" ", Args) : "");
+         if (this.Args.Length > 0)
+            return this.Type + " " + this.Query + " " + string.Join( " ", this.Args);
+         return this.Type + " " + this.Query;
       }
    }
 }
