@@ -153,6 +153,12 @@ namespace BackEnd.Tests
             mapping.SaveToXmlFile(Path.Combine(dir, "m.xml"), Encoding.UTF8);
             Assert.Equal(new[] { "C002" }, new M_Client(Path.Combine(dir, "m.xml")).Load(data, t, t.Stats[0]).Select(i => i.LChamp["IDENT"].Valeur));
 
+            // A file that can't be read leaves the caller's culture as it was.
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            using (new FileStream(data, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.Throws<IOException>(() => client.Load(data, t, t.Stats[0]));
+            Assert.Equal("en-US", System.Threading.Thread.CurrentThread.CurrentCulture.Name);
+
             t.Cancel();
             Assert.Null(client.Load(data, t, t.Stats[0]));
             Directory.Delete(dir, true);

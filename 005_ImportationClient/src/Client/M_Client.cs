@@ -374,14 +374,21 @@ namespace ImportationClient.Client
 
             Date = this.FiltreTel(Date);
 
-            if (Date.Length == 6)
+            try
             {
-                return new DateTime(Convert.ToInt32(Date.Substring(0, 2)) + 2000, Convert.ToInt32(Date.Substring(2, 2)), Convert.ToInt32(Date.Substring(4, 2)));
-            }
+                if (Date.Length == 6)
+                {
+                    return new DateTime(Convert.ToInt32(Date.Substring(0, 2)) + 2000, Convert.ToInt32(Date.Substring(2, 2)), Convert.ToInt32(Date.Substring(4, 2)));
+                }
 
-            if (Date.Length == 8)
+                if (Date.Length == 8)
+                {
+                    return new DateTime(Convert.ToInt32(Date.Substring(0, 4)), Convert.ToInt32(Date.Substring(4, 2)), Convert.ToInt32(Date.Substring(6, 2)));
+                }
+            }
+            catch
             {
-                return new DateTime(Convert.ToInt32(Date.Substring(0, 4)), Convert.ToInt32(Date.Substring(4, 2)), Convert.ToInt32(Date.Substring(6, 2)));
+                return DateTime.Now;
             }
 
             return DateTime.Now;
@@ -526,7 +533,7 @@ namespace ImportationClient.Client
                 return new Instructions();
             }
 
-            if (_ParamClient.MotDePasse > 0)
+            if (_ParamClient.MotDePasse > 0 && _ParamClient.MotDePasse <= _Liste.Count)
             {
                 l_Membre.MotDePasse = Md5Hash.HexaHash(Encoding.UTF8.GetBytes(_Liste[_ParamClient.MotDePasse - 1].Trim()));
             }
