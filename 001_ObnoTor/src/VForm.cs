@@ -490,7 +490,7 @@ namespace ObnoTor
         /// <summary>
         /// Closes without asking about unsaved changes, for this window and its owned VForms.
         /// </summary>
-        public void Kill() { this.ForceClose = true; Close(); }
+        public void Kill() { this.CloseWindowAndChilds(true); }
         #endregion
               
         #region Gestion de la fermeture des fenêtres enfants

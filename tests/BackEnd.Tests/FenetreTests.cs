@@ -132,6 +132,15 @@ namespace BackEnd.Tests
                 Assert.True(reactive, "ApresParentReactive");
                 owner.Close();
                 Assert.True(owned.IsDisposed, "possédée");
+
+                // Kill forces the owned windows too, even one with unsaved changes.
+                owner = new FenetreTest();
+                owner.Show();
+                owned = new FenetreTest { Modifie = true };
+                owned.Show(owner);
+                Pump();
+                owner.Kill();
+                Assert.True(owned.IsDisposed && owner.IsDisposed, "Kill des possédées");
             });
             Assert.StartsWith("Vous avez modifié des données !", Assert.Single(messages));
         }
