@@ -328,10 +328,8 @@ namespace logger
                 _LogProcessStackCache = processStack;
             }
 
-            // Stack[Depth] is the slot the next Do would fill, not the running process; it holds a
-            // pooled LogProcess left over from an earlier Do, or null if none was ever made. When
-            // Depth equals __LOGPROCESS_MAX_DEPTH (20) this index is past the end of the array.
-            return processStack.Stack[processStack.Depth];
+            // Stack[Depth - 1] is the innermost running process; null when none is open.
+            return processStack.Depth > 0 ? processStack.Stack[processStack.Depth - 1] : null;
         }
 
         public void DoStep(string step)

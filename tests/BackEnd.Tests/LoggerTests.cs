@@ -106,8 +106,10 @@ namespace BackEnd.Tests
                 Assert.Equal(7, inner.StepArgs);
                 Assert.Equal(depth + 2, stack.Depth);
                 Assert.Same(log, ULog.ThreadLog);
+                Assert.Same(inner, log.TimeSinceLastDo());
             }
             Assert.Equal(depth + 1, stack.Depth);
+            Assert.Same(outer, log.TimeSinceLastDo());
             outer.Dispose();
             outer.Dispose();
             Assert.Equal(depth, stack.Depth);
