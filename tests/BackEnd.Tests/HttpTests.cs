@@ -10,7 +10,7 @@ namespace BackEnd.Tests
 {
     /// <summary>
     /// Local HTTP server of the tests: /login sets a cookie, /file needs it and Basic credentials,
-    /// /slow answers late, anything else fails.
+    /// /vide is empty, /morceaux is chunked with a quoted name, /slow answers late, anything else fails.
     /// </summary>
     public sealed class LocalHttpServer : IDisposable
     {
@@ -45,6 +45,13 @@ namespace BackEnd.Tests
                     case "/whoami":
                         body = session == null ? "anonyme" : session.Value;
                         break;
+                    case "/vide":
+                        body = "";
+                        break;
+                    case "/morceaux":
+                        r.SendChunked = true;
+                        r.AddHeader("Content-Disposition", "attachment; filename=\"rapport 2.txt\"; size=2");
+                        break;
                     case "/slow":
                         Thread.Sleep(1500);
                         break;
@@ -68,7 +75,7 @@ namespace BackEnd.Tests
                         break;
                 }
                 byte[] data = Encoding.UTF8.GetBytes(body);
-                r.ContentLength64 = data.Length;
+                if (!r.SendChunked) r.ContentLength64 = data.Length;
                 try { r.OutputStream.Write(data, 0, data.Length); r.Close(); }
                 catch (Exception) { }
             }
@@ -94,6 +101,9 @@ namespace BackEnd.Tests
                 string file = client.DownloadFile(server.Url + "file", dir);
                 Assert.Equal(Path.Combine(dir, "rapport.txt"), file);
                 Assert.Equal("contenu du rapport", File.ReadAllText(file));
+                Assert.Equal("", File.ReadAllText(new HttpClient().DownloadFile(server.Url + "vide", dir)));
+                Assert.Equal(Path.Combine(dir, "rapport 2.txt"), new HttpClient().DownloadFile(server.Url + "morceaux", dir));
+                Assert.Equal("rapport 2.txt", HttpClient.GetFileName(server.Url + "morceaux"));
                 Directory.Delete(dir, true);
 
                 int before = server.Hits;

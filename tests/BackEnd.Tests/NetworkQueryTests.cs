@@ -17,6 +17,7 @@ namespace BackEnd.Tests
         public VNWPacket ValidateQuery(VNWSlot slot, ProgressTraitment traitment, VNWPacket request, out object[] args)
         {
             args = request.Args;
+            if (request.Query == "BAD") throw new ArgumentException("BAD");
             return request.Query == "ECHO" && request.Args.Length == 0 ? new VNWPacket(VNWTypePacket.Error, "NoArgs", "ECHO") : null;
         }
 
@@ -30,6 +31,17 @@ namespace BackEnd.Tests
                 case "FAIL": throw new InvalidOperationException("échec");
             }
             return new VNWPacket(VNWTypePacket.Answer, request.Query, request.Args);
+        }
+    }
+
+    /// <summary>
+    /// A daemon that has no message for bad arguments.
+    /// </summary>
+    public class SilentDaemon : VNWDaemon
+    {
+        public override VNWPacket AskActionMsg(VNWSlot slot, VNWDaemonAction action, VNWPacket request)
+        {
+            return action == VNWDaemonAction.BadArgs ? null : base.AskActionMsg(slot, action, request);
         }
     }
 
@@ -74,6 +86,21 @@ namespace BackEnd.Tests
             Assert.Equal("BadFormattedCmd", client.Receive().Query);
             Assert.True(_Daemon.GetStatAppropriateCollector(VNWTypeNetPath.LoopBack).Receive.Total > 0);
             client.Close();
+        }
+
+        [Fact]
+        public void AQueryThatFailsValidationIsNotRun()
+        {
+            var silent = new SilentDaemon();
+            foreach (string name in new[] { "ECHO", "BAD" }) silent.Queries.Add(name, new TestQuery());
+            silent.Start(new IPEndPoint(IPAddress.Loopback, 0));
+            var client = new VNWClient();
+            client.Connect("127.0.0.1", silent.LocalEndPoint.Port);
+            byte[] raw = Encoding.UTF8.GetBytes("Q\tBAD\nQ\tECHO\tx\n");
+            client.NetStream.Write(raw, 0, raw.Length);
+            client.NetStream.Flush();
+            Assert.Equal("ECHO", client.Receive().Query);
+            silent.Stop();
         }
 
         [Fact]

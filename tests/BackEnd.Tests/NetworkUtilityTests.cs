@@ -73,9 +73,10 @@ namespace BackEnd.Tests
                 Assert.True(received.WaitOne(5000));
                 Assert.Equal("réveil", message);
                 received.Reset();
-                IPCcomm.SendMsg(name, "second");
+                string longMessage = new string('é', 3000);
+                IPCcomm.SendMsg(name, longMessage);
                 Assert.True(received.WaitOne(5000));
-                Assert.Equal("second", message);
+                Assert.Equal(longMessage, message);
             }
         }
     }

@@ -443,17 +443,19 @@ namespace NetworkLayer.Comm
                                     // malformed ones raise it.
                                     nbBadMsg = 0;
                                     object[] queryArgs = null;
+                                    bool valide = true;
                                     try
                                     {
                                        // A non-null result from validation is sent in place of
-                                       // running the query.
+                                       // running the query; a failed validation never runs it.
                                        reponse = query.ValidateQuery( this, traitment, requete, out queryArgs);
                                     }
                                     catch
                                     {
+                                       valide = false;
                                        reponse = this.ParentDaemon.AskActionMsg( this, VNWDaemonAction.BadArgs, null);
                                     }
-                                    if (reponse == null)
+                                    if (reponse == null && valide)
                                     {
                                        try
                                        {

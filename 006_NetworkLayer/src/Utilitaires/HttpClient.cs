@@ -94,9 +94,9 @@ namespace NetworkLayer.Utilitaires
                     {
                         string filename = string.Empty;
                         var disposition = ResponseHeaders["content-disposition"];
-                        // Throws when the content-length header is absent, and the exception
-                        // counts as a failed attempt in the catch below.
-                        var remote_length = long.Parse(ResponseHeaders["content-length"]);
+                        // 0 when the content-length header is absent (a chunked answer).
+                        long remote_length;
+                        long.TryParse(ResponseHeaders["content-length"], out remote_length);
 
                         if (!string.IsNullOrEmpty(disposition))
                         {
@@ -104,7 +104,7 @@ namespace NetworkLayer.Utilitaires
                             var index = disposition.IndexOf(filenameTag, StringComparison.CurrentCultureIgnoreCase);
                             if (index >= 0)
                             {
-                                filename = disposition.Substring(index + filenameTag.Length);
+                                filename = disposition.Substring(index + filenameTag.Length).Split(';')[0].Trim().Trim('"');
                             }
                         }
                         // Keeps only the last path component, so a header name cannot point
@@ -152,7 +152,7 @@ namespace NetworkLayer.Utilitaires
                                 bytesRead = stream.Read(block, 0, 4096);
                                 total += bytesRead;
 
-                                var percent = (int)Math.Round(((decimal)total / (decimal)remote_length) * 100);
+                                var percent = remote_length > 0 ? (int)Math.Round(((decimal)total / (decimal)remote_length) * 100) : 100;
 
                                 // When no data was read, we do not need to do anything more
                                 if (bytesRead > 0)
@@ -191,12 +191,13 @@ namespace NetworkLayer.Utilitaires
                 try
                 {
                     // Issue request and get stream
-                    var request = new WebClient();
+                    using (var request = new WebClient())
                     using (var stream = request.OpenRead(Url))
                     {
                         string filename = string.Empty;
                         var disposition = request.ResponseHeaders["content-disposition"];
-                        var remote_length = long.Parse(request.ResponseHeaders["content-length"]);
+                        long remote_length;
+                        long.TryParse(request.ResponseHeaders["content-length"], out remote_length);
 
                         if (!string.IsNullOrEmpty(disposition))
                         {
@@ -204,12 +205,11 @@ namespace NetworkLayer.Utilitaires
                             var index = disposition.IndexOf(filenameTag, StringComparison.CurrentCultureIgnoreCase);
                             if (index >= 0)
                             {
-                                filename = disposition.Substring(index + filenameTag.Length);
+                                filename = disposition.Substring(index + filenameTag.Length).Split(';')[0].Trim().Trim('"');
                             }
                         }
-                        // Returns the raw text after "filename=", which may include quotes or
-                        // further parameters, and returns an empty string when the header is
-                        // missing.
+                        // Returns the name after "filename=", without its quotes or further
+                        // parameters, and returns an empty string when the header is missing.
                         return filename;
                     }
                 }

@@ -115,14 +115,15 @@ namespace NetworkLayer.Utilitaires
         }
 
         private StringBuilder _CurrentMsg = new StringBuilder() ;
+        private Decoder _CurrentDecoder = Encoding.UTF8.GetDecoder() ;
         private void _ReadMsg()
         {
             NamedPipeServerStream theServerPipeStream = _Pipe ;
             byte[] recvBuffer = new byte[1024] ;
             try
             {
-                // Each connection gets one read of up to 1024 bytes, so a longer message arrives
-                // cut short. A multi-byte UTF-8 character can also be split at that boundary.
+                // The message is read 1024 bytes at a time until the client closes its end; the
+                // decoder keeps a UTF-8 character that is split between two reads.
                 theServerPipeStream.BeginRead(recvBuffer,0,recvBuffer.Length,objState =>
                 {
                     try
@@ -130,7 +131,15 @@ namespace NetworkLayer.Utilitaires
                         int recvd_bytes = theServerPipeStream.EndRead(objState) ;
                         if (recvd_bytes > 0)
                         {
-                            string msg = Encoding.UTF8.GetString(recvBuffer,0,recvd_bytes) ;
+                            char[] chars = new char[recvd_bytes] ;
+                            _CurrentMsg.Append(chars,0,_CurrentDecoder.GetChars(recvBuffer,0,recvd_bytes,chars,0)) ;
+                            _ReadMsg() ;
+                            return ;
+                        }
+                        if (_CurrentMsg.Length > 0)
+                        {
+                            string msg = _CurrentMsg.ToString() ;
+                            _CurrentMsg.Clear() ;
 
                             ReceivedMsgArgs args = new ReceivedMsgArgs(msg) ;
                             
