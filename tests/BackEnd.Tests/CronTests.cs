@@ -172,7 +172,7 @@ namespace BackEnd.Tests
                         Assert.Equal(new[] { "d.csv" }, rep.Sql("SELECT nom FROM piece_jointe_imessage"));
                         Assert.Equal(new[] { "Rapports de tâches" }, rep.Sql("SELECT dossier FROM imessage_destinataire"));
 
-                        task.SendFiles(ctx, VNWURL.FromString("email://rapports"), "client@exemple.com; autre@exemple.com", null, null, "Rapport", "<p>ci-joint</p>", new[] { make("e.tmp") }, new[] { "e.csv" }, false, false);
+                        task.SendFiles(ctx, VNWURL.FromString("email://rapports"), "client@exemple.com; autre@exemple.com; sans arobase@exemple.com", null, null, "Rapport", "<p>ci-joint</p>", new[] { make("e.tmp"), "" }, new[] { "e.csv", "" }, false, false);
                         rep.Daemon.RunDueWorks(rep.Traitment);
                         Assert.Contains("e.csv", Assert.Single(smtp.Messages));
                         Assert.Contains("autre@exemple.com", smtp.Messages[0]);

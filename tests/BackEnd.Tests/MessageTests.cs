@@ -78,7 +78,7 @@ namespace BackEnd.Tests
                     msg.AddRecipients("file://" + outDir + "; client@exemple.com; ftp://bob:secret@127.0.0.1:" + ftpPort + "/; sms://06 12 34 56 78; imsg://16384");
                     msg.Subject = "Rapport {y}-{m}-{d}";
                     msg.SmallBody = "Rapport du {d}/{m}";
-                    msg.BigBody = "<p>Licence «{licence}»</p>";
+                    msg.BigBody = "<p>Licence «{licence}» {j}</p>";
                     msg.AddAttachment(UMessageAttachment.CreateFromFile(data, "rapport.csv"), "", UMessageAttachmentZipMethod.Zip);
                     rep.Send(msg);
 
@@ -93,10 +93,15 @@ namespace BackEnd.Tests
                     Assert.Contains("rapport.csv.zip", mail);
                     Assert.Contains("client@exemple.com", mail);
                     Assert.Contains("admin@exemple.com", mail);
+                    var noFrom = new System.Net.Mail.MailMessage();
+                    noFrom.To.Add("client@exemple.com");
+                    noFrom.Body = "Sans expéditeur";
+                    UMessageMAIL.SendMail(rep.Traitment, rep.Daemon, noFrom);
+                    Assert.Contains("From: client@exemple.com", smtp.Messages[1]);
                     string sms = File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(rep.Dir, "sms"))));
                     Assert.Contains("to: +33612345678", sms);
                     Assert.EndsWith("Rapport du " + DateTime.Now.ToString("dd/MM"), sms);
-                    Assert.Equal(new[] { "<p>Licence «»</p><br/><br/>Rapport du " + DateTime.Now.ToString("dd/MM") }, rep.Sql("SELECT i.corps FROM imessage i JOIN imessage_destinataire d ON d.no_imessage = i.no_imessage WHERE d.dossier = 'envoyes' AND d.no_profil = '16384'"));
+                    Assert.Equal(new[] { "<p>Licence «» " + ((int)DateTime.Now.DayOfWeek).ToString("00") + "</p><br/><br/>Rapport du " + DateTime.Now.ToString("dd/MM") }, rep.Sql("SELECT i.corps FROM imessage i JOIN imessage_destinataire d ON d.no_imessage = i.no_imessage WHERE d.dossier = 'envoyes' AND d.no_profil = '16384'"));
                     Assert.Empty(Directory.GetFiles(Path.Combine(rep.Dir, "zone", "spool", "umessage")));
                 }
                 finally { ftp.Kill(); }
@@ -156,6 +161,11 @@ namespace BackEnd.Tests
                     Exception e = Assert.ThrowsAny<Exception>(() => now.SendNow(ctx, throwExceptionOnBouncing: true));
                     Assert.StartsWith(UMessage.ConvertBouncesToException(new UMessage.Bouncing[0]).Message, e.Message);
                     Assert.Contains("@client@exemple.com : ", e.Message);
+                    var direct = new UMessage();
+                    direct.AddRecipients("imsg://16384");
+                    direct.Subject = "Direct {y}";
+                    Assert.Empty(direct.SendNow(ctx));
+                    Assert.Equal(1, Count(rep, "Direct " + DateTime.Now.Year));
                 }
             }
         }
@@ -200,6 +210,7 @@ namespace BackEnd.Tests
 
                 Assert.Equal("+33612345678", UMessageSMS.IntPhoneNumber("06 12.34-56 78", "fr-FR"));
                 Assert.Equal("+4412345", UMessageSMS.IntPhoneNumber("+4412345", null));
+                Assert.Equal(new[] { "+33612345678", "+447700900123" }, new[] { UMessageSMS.IntPhoneNumber("612345678", "fr-FR"), UMessageSMS.IntPhoneNumber("00 44 7700 900123", "fr-FR") });
                 Assert.Null(UMessageSMS.IntPhoneNumber("0612345678", "de-DE"));
                 Assert.True(UMessageSMS.IsCompatible("0712345678", "fr-FR"));
                 Assert.False(UMessageSMS.IsCompatible("0112345678", "fr-FR"));

@@ -388,6 +388,22 @@ namespace norroZo.IMail
             return defaultValue;
         }
 
+        /// <summary>
+        /// Adds the address to the message; an address that can't be read bounces alone, for good,
+        /// and false is returned.
+        /// </summary>
+        private static bool AddMailAddress(System.Net.Mail.MailMessage msgOut, string recipient, string address, List<UMessage.Bouncing> bouncingList)
+        {
+            System.Net.Mail.MailAddress m = GetMailAddress(address);
+            if (m == null)
+            {
+                bouncingList.Add(new UMessage.Bouncing(new UMessagePermanentException(LoadPack.StringFormat("Adresse mail invalide : {0}", address)), recipient, false));
+                return false;
+            }
+            msgOut.To.Add(m);
+            return true;
+        }
+
         public static System.Net.Mail.MailAddress GetMailAddress(string source)
         {
             string email = ExtractEmail(source);
@@ -412,7 +428,7 @@ namespace norroZo.IMail
 
                 rDistName.Append(m.Address);
             }
-            using (var ld = traitment.Logs.DoAndLog("Envoi mail de {0} à {1}", msg.From.Address, rDistName.ToString()))
+            using (var ld = traitment.Logs.DoAndLog("Envoi mail de {0} à {1}", msg.From?.Address, rDistName.ToString()))
             {
                 var remote = daemon.Config.RemoteConfiguration;
 
@@ -439,44 +455,46 @@ namespace norroZo.IMail
                     {
                         using (System.Threading.EventWaitHandle waiter = new System.Threading.EventWaitHandle(false, System.Threading.EventResetMode.AutoReset))
                         {
-                            System.Net.Mail.SmtpClient s = new System.Net.Mail.SmtpClient(remote.SmtpHost, remote.SmtpPort);
-                            s.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
-
-
-                            s.EnableSsl = daemon.Config.RemoteConfiguration.SmtpSSL;
-                            if (daemon.Config.RemoteConfiguration.SmtpUser != "" ||
-                                daemon.Config.RemoteConfiguration.SmtpPassword != "")
-                                s.Credentials = new System.Net.NetworkCredential(remote.SmtpUser, remote.SmtpPassword);
-
-                            Exception err = null;
-
-                            s.SendCompleted += (sender, e) =>
+                            using (System.Net.Mail.SmtpClient s = new System.Net.Mail.SmtpClient(remote.SmtpHost, remote.SmtpPort))
                             {
-                                err = e.Error;
-                                waiter.Set();
-                            };
+                                s.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
 
-                            traitment.Logs.DoStep("envoi");
-                            s.SendAsync(msg, null);
 
-                            // The wait is split into 500 ms slices so cancellation is checked
-                            // while the async send runs; on cancel the send is aborted and the
-                            // CancelException is rethrown to the caller.
-                            while (!waiter.WaitOne(500, false))
-                                try
+                                s.EnableSsl = daemon.Config.RemoteConfiguration.SmtpSSL;
+                                if (daemon.Config.RemoteConfiguration.SmtpUser != "" ||
+                                    daemon.Config.RemoteConfiguration.SmtpPassword != "")
+                                    s.Credentials = new System.Net.NetworkCredential(remote.SmtpUser, remote.SmtpPassword);
+
+                                Exception err = null;
+
+                                s.SendCompleted += (sender, e) =>
                                 {
-                                    traitment.CancelCheck();
-                                }catch(CancelException)
-                                {
-                                    s.SendAsyncCancel();
-                                    throw;
-                                }
+                                    err = e.Error;
+                                    waiter.Set();
+                                };
 
-                            // The completion handler only stores the error, so it is rethrown here
-                            // on the calling thread, where the retry and status handling below can
-                            // catch it.
-                            if (err != null)
-                                throw err;
+                                traitment.Logs.DoStep("envoi");
+                                s.SendAsync(msg, null);
+
+                                // The wait is split into 500 ms slices so cancellation is checked
+                                // while the async send runs; on cancel the send is aborted and the
+                                // CancelException is rethrown to the caller.
+                                while (!waiter.WaitOne(500, false))
+                                    try
+                                    {
+                                        traitment.CancelCheck();
+                                    }catch(CancelException)
+                                    {
+                                        s.SendAsyncCancel();
+                                        throw;
+                                    }
+
+                                // The completion handler only stores the error, so it is rethrown here
+                                // on the calling thread, where the retry and status handling below can
+                                // catch it.
+                                if (err != null)
+                                    throw err;
+                            }
                         }
                     }catch(System.IO.IOException ex)
                     {
@@ -668,11 +686,11 @@ namespace norroZo.IMail
 
                         System.Net.Mail.MailMessage msgOut = new System.Net.Mail.MailMessage();
 
-                        foreach (string old in rDist)
+                        foreach (string old in rDist.ToArray())
                         {
                             r = CleanRecipient(old);
-                            if (r != "")
-                                msgOut.To.Add(GetMailAddress(r));
+                            if (r != "" && !AddMailAddress(msgOut, old, r, bouncingList))
+                                rDist.Remove(old);
                         }
 
                         // When every recipient of the batch cleans to an empty string, nothing is
@@ -708,8 +726,8 @@ namespace norroZo.IMail
                             while (asked.Count > 0 && msgOut.To.Count < max)
                             {
                                 r = asked.Dequeue();
-                                rDist.Add(r);
-                                msgOut.To.Add(GetMailAddress(r.Replace("mail://", "")));
+                                if (AddMailAddress(msgOut, r, r.Replace("mail://", ""), bouncingList))
+                                    rDist.Add(r);
                             }
 
                             foreach (UMessageAttachment file in msg.Attachements)

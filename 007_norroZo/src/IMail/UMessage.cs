@@ -110,7 +110,7 @@ namespace norroZo.IMail
 		/// </summary>
 		public static bool RegisterProcessingHandler(UMessageProcessor msgProcess, bool force = false)
 		{
-			return UMessageModele.RegisterScheme(msgProcess, true);
+			return UMessageModele.RegisterScheme(msgProcess, force);
 		}
 
 		#region Gestion des membres du message universel
@@ -989,7 +989,7 @@ namespace norroZo.IMail
 							break;
 
 						case "j": // Jour de la semaine
-							balise.Value = String.Format("{0:00}", now.DayOfWeek);
+							balise.Value = String.Format("{0:00}", (int)now.DayOfWeek);
 							break;
 
 						case "ja": // Jour de l'année

@@ -79,11 +79,15 @@ namespace norroZo.IMail
             if (phoneNumber.StartsWith("+"))
                 return phoneNumber; // Déjà un numéro international, rien de particulier à faire
 
-            // Only the French locale is converted: the leading 0 is dropped and +33 added, e.g.
-            // "06 12 34 56 78" becomes "+33612345678". Any other locale, including null, returns
-            // null.
+            // Only the French locale is converted: the international prefix 00 becomes +, else the
+            // leading 0, when there is one, is dropped and +33 added, e.g. "06 12 34 56 78" becomes
+            // "+33612345678". Any other locale, including null, returns null.
             if (isoPays == "fr-FR")
-                return "+33" + phoneNumber.Substring(1);
+            {
+                if (phoneNumber.StartsWith("00"))
+                    return "+" + phoneNumber.Substring(2);
+                return "+33" + (phoneNumber.StartsWith("0") ? phoneNumber.Substring(1) : phoneNumber);
+            }
 
             return null;
         }
@@ -180,10 +184,9 @@ namespace norroZo.IMail
                                         // entry.
                                         if (phoneNumber != "")
                                         {
-                                            // Normalizes from the original text with only the
-                                            // lowercase prefix removed, not from the trimmed
-                                            // value; numbers are always treated as French.
-                                            phoneNumber = IntPhoneNumber(originalPhoneNumber.Replace("sms://", ""), "fr-FR");
+                                            // Normalizes the cleaned value; numbers are always
+                                            // treated as French.
+                                            phoneNumber = IntPhoneNumber(phoneNumber, "fr-FR");
 
                                             if (phoneNumber == null)
                                                 throw new Exception(LoadResources.LoadPack.StringFormat("Le numéro {0} n'est pas pris en charge par le système",

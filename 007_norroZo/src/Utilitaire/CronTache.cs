@@ -248,11 +248,11 @@ namespace norroZo.Utilitaire
 						message.Subject = Subject;
 						message.BigBody = Body;
 						
-						// Unlike the other branches, this loop does not skip empty entries in
-						// ResultsFiles.
+						// Like the other branches, this loop skips empty entries in ResultsFiles.
 						if( ResultsFiles != null )
 							for( int cpt = 0; cpt < ResultsFiles.Length; cpt++ )
-								message.AddAttachment(UMessageAttachment.CreateFromFile(ResultsFiles[cpt], ResultsFinalNames[cpt], null, false), "", UMessageAttachmentZipMethod.Auto, null);
+								if( ResultsFiles[cpt] != "" )
+									message.AddAttachment(UMessageAttachment.CreateFromFile(ResultsFiles[cpt], ResultsFinalNames[cpt], null, false), "", UMessageAttachmentZipMethod.Auto, null);
 						
 						message.Send(ctx, null);
 					} break;
@@ -283,24 +283,26 @@ namespace norroZo.Utilitaire
 		{
 			FtpClient Client  = new FtpClient( ctx.Daemon.Config.Proxy );
 			Client.URL        = UploadURL;
-			Client.Login(ctx.ProgressTraitment);
-
-			if( UploadProgress != null )
-				Client.UploadProgress += ( FtpClient.UploadProgressEventHandler ) delegate( FtpClient Sender, FtpClient.UploadProgressEventArgs Args ) 
-			{
-				// The FTP percentage is divided by the file count. Example: 80% with 4 files
-				// reports 20. The result is therefore a share of the whole batch rather than the
-				// progress of the current file.
-				if( ResultsFiles.Length > 0 ) UploadProgress( this, new UploadProgressEventArgs(Args.RemoteFileName, Args.PercentProgress/ResultsFiles.Length) );
-			};
-
-			ctx.ProgressTraitment.CancelCheck();
-			
+			int fileNo = 0;
 			try
 			{
+				Client.Login(ctx.ProgressTraitment);
+
+				if( UploadProgress != null )
+					Client.UploadProgress += ( FtpClient.UploadProgressEventHandler ) delegate( FtpClient Sender, FtpClient.UploadProgressEventArgs Args ) 
+				{
+					// The files already sent count in full and the current one by its FTP
+					// percentage, over the file count. Example: the second of 4 files at 80%
+					// reports 45, the progress of the whole batch.
+					if( ResultsFiles.Length > 0 ) UploadProgress( this, new UploadProgressEventArgs(Args.RemoteFileName, (fileNo*100 + Args.PercentProgress)/ResultsFiles.Length) );
+				};
+
+				ctx.ProgressTraitment.CancelCheck();
+
 				for( int cpt = 0; cpt < ResultsFiles.Length; cpt++ )
 				if( ResultsFiles[cpt] != "" ) 
 				{
+					fileNo = cpt;
 					try
 					{
 						// The remote copy is deleted before uploading. A failure here is ignored
@@ -315,7 +317,7 @@ namespace norroZo.Utilitaire
 			}
 			finally
 			{
-				// The connection is closed even when an upload or a cancel check throws.
+				// The connection is closed even when the login, an upload or a cancel check throws.
 				Client.Close();
 			}
 		}
