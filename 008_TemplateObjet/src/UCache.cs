@@ -68,8 +68,8 @@ namespace TemplateObjet
             {
                 foreach (var t in whenTriggered)
                 {
-                    // Triggers are stored trimmed and lower case, but ExecuteTriggers looks them
-                    // up as given, so the caller must pass the normalized form.
+                    // Triggers are stored trimmed and lower case, and ExecuteTriggers looks them
+                    // up the same way.
                     var trigger = t.Trim().ToLower();
 
 
@@ -120,7 +120,7 @@ namespace TemplateObjet
             if (trigger != null)
             {
                 String[] InvalidatedClasses = null;
-                if (_InvalidationTriggers.TryGetValue(trigger, out InvalidatedClasses))
+                if (_InvalidationTriggers.TryGetValue(trigger.Trim().ToLower(), out InvalidatedClasses))
                 {
                     foreach (var iclass in InvalidatedClasses)
                     {
@@ -142,7 +142,7 @@ namespace TemplateObjet
                 foreach (var trigger in triggers)
                 {
                     String[] InvalidatedClasses = null;
-                    if (_InvalidationTriggers.TryGetValue(trigger, out InvalidatedClasses))
+                    if (_InvalidationTriggers.TryGetValue(trigger.Trim().ToLower(), out InvalidatedClasses))
                     {
                         foreach (var iclass in InvalidatedClasses)
                         {

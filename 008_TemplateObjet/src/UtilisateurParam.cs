@@ -170,12 +170,13 @@ namespace TemplateObjet
 			valuesList.SaveToXmlFile(completePath, Encoding.UTF8);
 			try
 			{
-				// Keeps the previous file as sav_ followed by the file name; errors are ignored,
-				// so when the target file is missing the save silently does nothing.
+				// Keeps the previous file as sav_ followed by the file name; when the target file
+				// is missing the new one takes its place, and any other error reaches the caller.
 				File.Replace(completePath, this._NameFileXml, this.GetCompletePath(string.Concat("sav_", this._NomFile)));
 			}
-			catch
+			catch (FileNotFoundException) when (!File.Exists(this._NameFileXml))
 			{
+				File.Move(completePath, this._NameFileXml);
 			}
 		}
 

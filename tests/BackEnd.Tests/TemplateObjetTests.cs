@@ -76,6 +76,11 @@ namespace BackEnd.Tests
                     p.SauveXml();
                     Assert.Equal(640, new UtilisateurParam("Ecran", cache).GetParam("Clients", "Largeur", 0));
                     Assert.Equal(7, new UtilisateurParam("Ecran", cache).GetParam("Clients", "Hauteur", 7));
+                    // A file removed since the load is written anew.
+                    File.Delete(Path.Combine(dir, cache ? "Cache" : "Local", "Ecran.V2.Xml"));
+                    p.SetParam("Clients", "Largeur", 800);
+                    p.SauveXml();
+                    Assert.Equal(800, new UtilisateurParam("Ecran", cache).GetParam("Clients", "Largeur", 0));
                 }
                 Assert.True(File.Exists(Path.Combine(dir, "Cache", "Ecran.V2.Xml")));
                 Assert.True(File.Exists(Path.Combine(dir, "Local", "Ecran.V2.Xml")));
@@ -116,7 +121,7 @@ namespace BackEnd.Tests
             cache.Store("articles", "1", "a");
             cache.DoInvalidate("articles", "Maj Article");
             Assert.Equal(new[] { "maj article" }, cache.GetInvalidationTriggers("articles"));
-            cache.ExecuteTriggers("maj article");
+            cache.ExecuteTriggers("Maj Article");
             Assert.Null(cache.Fetch("articles", "1"));
 
             cache.Store("x", "1", "a");
