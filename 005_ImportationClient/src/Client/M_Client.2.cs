@@ -66,8 +66,6 @@ namespace ImportationClient.Client
                     {
                         if (Source.NeedCancel)
                         {
-                            System.Threading.Thread.CurrentThread.CurrentCulture = oldCulture;
-                            System.Threading.Thread.CurrentThread.CurrentUICulture = oldUICulture;
                             return null;
                             
                         }
@@ -84,8 +82,6 @@ namespace ImportationClient.Client
                             }
                             catch (Exception err)
                             {
-                                System.Threading.Thread.CurrentThread.CurrentCulture = oldCulture;
-                                System.Threading.Thread.CurrentThread.CurrentUICulture = oldUICulture;
                                 // The line number in the message counts from 0, including header
                                 // lines.
                                 throw new Exception("Ligne " + _NoLigne + " ne contient pas une instruction valide\n" + SCommande + "\n" + err.Message, err);
