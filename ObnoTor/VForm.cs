@@ -41,7 +41,7 @@ namespace ObnoTor
         [Browsable(true),
         Category("Close"),
         Description("Contrôle la fermeture de la fenêtre")]
-        public new event FormClosingEventHandler ControlFermeture;
+        public event FormClosingEventHandler ControlFermeture;
 
         //
         //Indique si la fenêtre peut être visible 
@@ -163,7 +163,7 @@ namespace ObnoTor
             get { return this._IsLoad; }
         }
 
-        private DateTime t1;
+        private DateTime _CreationTime;
 
         private bool _AutoVisible = true;
         private bool _ActiverClavier = true;
@@ -206,7 +206,7 @@ namespace ObnoTor
         public VForm()
         {
             // Starting time of construction; nothing in this class reads it again.
-            t1 = DateTime.Now;
+            _CreationTime = DateTime.Now;
 
             this.InitializeComponent();
 
@@ -359,7 +359,7 @@ namespace ObnoTor
 
                 if (_AuthorizePlugins && manager != null)
                 {
-                    ConteneurTabForm g_TabForms1 = null;
+                    ConteneurTabForm lastConteneur = null;
                     _LoadedPluginEntries = manager.GetAddonsForWindow(GetNameForPlugin());
                     _LoadedAddons = new object[_LoadedPluginEntries.Length];
 
@@ -382,20 +382,20 @@ namespace ObnoTor
                                 PluginWindowsAddonTab tabAddon = (PluginWindowsAddonTab)addon;
                                 // The last container found is cached, so consecutive tabs aimed at
                                 // the same container skip the recursive Controls.Find.
-                                if (g_TabForms1 != null && g_TabForms1.Name == tabAddon.ContainerName)
+                                if (lastConteneur != null && lastConteneur.Name == tabAddon.ContainerName)
                                 {
-                                    g_TabForms1.TabForms.Add(tabControl);
+                                    lastConteneur.TabForms.Add(tabControl);
                                     tabControl.OnPluginInserted(this);
                                 }
                                 else
                                 {
-                                    Control[] ff = Controls.Find(tabAddon.ContainerName, true);
+                                    Control[] found = Controls.Find(tabAddon.ContainerName, true);
                                     // If the container is missing or is not a ConteneurTabForm,
                                     // the tab instance is created but never inserted.
-                                    if (ff.Length > 0 && ff[0] is ConteneurTabForm)
+                                    if (found.Length > 0 && found[0] is ConteneurTabForm)
                                     {
-                                        g_TabForms1 = ff[0] as ConteneurTabForm;
-                                        g_TabForms1.TabForms.Add(tabControl);
+                                        lastConteneur = found[0] as ConteneurTabForm;
+                                        lastConteneur.TabForms.Add(tabControl);
                                         tabControl.OnPluginInserted(this);
                                     }
                                 }
@@ -507,12 +507,10 @@ namespace ObnoTor
 
                 //
                 //Recherche les fenêtres superposées insérées
-                Boolean canClose = true;
-
                 // When there are unsaved changes the user can still agree to close. The
                 // ControlFermeture handlers then get the last word through Cancel, which starts
                 // true when the user refused.
-                canClose = AskForCanClose();
+                Boolean canClose = AskForCanClose();
 
                 if (!canClose && (System.Windows.Forms.MessageBox.Show(this, (LoadResources.LoadPack.Translate("Vous avez modifié des données ! Si vous annulez maintenant, vous allez perdre ces modifications. Souhaitez-vous continuer ?")), (LoadResources.LoadPack.Translate("Attention !")), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Exclamation) == System.Windows.Forms.DialogResult.Yes))
                 {
@@ -543,19 +541,9 @@ namespace ObnoTor
         {
             if (!Parametre.Params.DesignMode)
             {
-                Boolean result = false;
-
                 // Message 258 is WM_CHAR. The typed character goes to the key remapper, and if the
                 // remapper consumes it the message is swallowed.
-                if (CodeTouches != null && this._ActiverClavier && m.Msg == 258)
-                {
-                    if (CodeTouches.PressKeys(System.Convert.ToChar(((Char)(int)m.WParam).ToString())))
-                    {
-                        result = true;
-                    }
-                }
-
-                if (result)
+                if (CodeTouches != null && this._ActiverClavier && m.Msg == 258 && CodeTouches.PressKeys((char)(int)m.WParam))
                 {
                     return true;
                 }
@@ -570,12 +558,12 @@ namespace ObnoTor
             {
                 // The modifier bits are masked off so F12 and Escape are detected with any
                 // modifier held.
-                Keys key_notShift = (Keys)(msg.WParam.ToInt32() & System.Convert.ToInt32(Keys.KeyCode));
+                Keys keyCode = (Keys)(msg.WParam.ToInt32() & (int)Keys.KeyCode);
 
                 // F12 is always consumed. Shift+F12 raises the support event, Alt+F12 raises a
                 // screenshot for this window, and plain F12 raises a screenshot for the main
                 // window. Only bCanBeScreenshoot decides whether an event is raised at all.
-                if (key_notShift == Keys.F12)
+                if (keyCode == Keys.F12)
                 {
                     if ((System.Windows.Forms.Control.ModifierKeys & Keys.Shift) !=0)
                     {
@@ -627,7 +615,7 @@ namespace ObnoTor
                     // keeps its own handling.
                     if (this.CancelButton == null)
                     {
-                        if (key_notShift == Keys.Escape)
+                        if (keyCode == Keys.Escape)
                         {
                             this.Close();
                             return true;
@@ -723,7 +711,7 @@ namespace ObnoTor
             this._IsShown = true;
             // Fade-in step. A minimized window is restored and minimized again, apparently to
             // force the window to finish showing while it stays minimized.
-            if (this._AutoVisible == true)
+            if (this._AutoVisible)
             {
                 this.Update();
                 base.Opacity = this._Opacity;
@@ -788,7 +776,7 @@ namespace ObnoTor
                         this.PerformLayout();
                         try
                         {
-                            this.Menu = (System.Windows.Forms.MainMenu)(((VForm)WindowsManager.Manager.MainWindow).MainMenu);
+                            this.Menu = ((VForm)WindowsManager.Manager.MainWindow).MainMenu;
                         }
                         finally
                         {
@@ -840,7 +828,7 @@ namespace ObnoTor
         }
         private void VForm_Deactivate(object sender, System.EventArgs e)
         {
-            _DeactiveForm = (System.Windows.Forms.Form)System.Windows.Forms.Form.ActiveForm;
+            _DeactiveForm = System.Windows.Forms.Form.ActiveForm;
         }
 
         public void ProcessTabKey()
@@ -876,7 +864,7 @@ namespace ObnoTor
 
         public void OpenIntegratedToolbox(string toolboxName, OpenToolboxControlEventHandler onControlCallback, OpenToolboxUpdateControlEventHandler onUpdateCallback = null)
         {
-            const int TookboxMargin = 8;
+            const int ToolboxMargin = 8;
 
             if (_IntegratedToolboxes == null)
             {
@@ -966,7 +954,7 @@ namespace ObnoTor
                     // Example: content 200 wide gives a container 204 wide and a panel 212 wide.
                     // Top 40 puts the content below the 40-pixel title bar.
                     toolboxContainerPanel.Width = ctrl.Width + 4;
-                    toolboxPanel.Width = toolboxContainerPanel.Width + TookboxMargin;
+                    toolboxPanel.Width = toolboxContainerPanel.Width + ToolboxMargin;
 
                     ctrl.Left = 2;
                     ctrl.Top = 40;

@@ -132,8 +132,7 @@ namespace ObnoTor.FormFlottante
         //##Documentation <Returns>Position de la fenêtre superposée insérée</Returns>
         public int Add(TabForm value)
         {
-            int i = List.Add(value);
-            return i;
+            return List.Add(value);
         }
 
         //
