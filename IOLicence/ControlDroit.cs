@@ -14,16 +14,16 @@ namespace IOLicence
 
 		private static bool Control()
 		{
-			Dictionary<CSTRights, bool> _TestExistence = new Dictionary<CSTRights, bool>();
+			Dictionary<CSTRights, bool> existing = new Dictionary<CSTRights, bool>();
 			// Enum.GetValues lists each named member, so two names sharing one numeric value show
 			// up as a duplicate key here.
-			foreach (CSTRights a in Enum.GetValues(typeof(CSTRights)))
+			foreach (CSTRights right in Enum.GetValues(typeof(CSTRights)))
 			{
-				if (_TestExistence.ContainsKey(a))
+				if (existing.ContainsKey(right))
 				{
 					throw new UEG_Exception(0x100003E, new object[0]);
 				}
-				_TestExistence.Add(a, true);
+				existing.Add(right, true);
 			}
 			return true;
 		}

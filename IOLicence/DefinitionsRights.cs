@@ -41,9 +41,9 @@ namespace IOLicence
 			// UIDs for each right it prints.
 			lock (_ShortenUIDCache)
 			{
-				foreach (KeyValuePair<string, int> a in _ShortenUIDCache)
+				foreach (KeyValuePair<string, int> entry in _ShortenUIDCache)
 				{
-					if (a.Value == index) return a.Key;
+					if (entry.Value == index) return entry.Key;
 				}
 			}
 			return "";
@@ -59,9 +59,9 @@ namespace IOLicence
 				if (_ShortenUIDCache.ContainsKey(UID)) return _ShortenUIDCache[UID];
 				// The new index equals the current count, so the indices run 0, 1, 2 with no gaps,
 				// e.g. a third distinct UID gets 2.
-				int a = _ShortenUIDCache.Count;
-				_ShortenUIDCache.Add(UID, a);
-				return a;
+				int index = _ShortenUIDCache.Count;
+				_ShortenUIDCache.Add(UID, index);
+				return index;
 			}
 		}
 
@@ -93,9 +93,7 @@ namespace IOLicence
 		/// </summary>
 		public static bool operator ==(DefinitionsRights a, DefinitionsRights b)
 		{
-			object ad = a;
-			object bd = b;
-			if (ad == null) return bd == null;
+			if (ReferenceEquals(a, null)) return ReferenceEquals(b, null);
 			// a is known to be non-null here, so Equals decides; a null b makes Equals return
 			// false.
 			return a.Equals(b);
@@ -201,12 +199,12 @@ namespace IOLicence
 			// The result is "v1", a newline, then sorted UIDs each followed by ';', e.g.
 			// "v1\r\nabc;xyz;"; sorting keeps the text stable for equal sets.
 			SB.AppendLine("v1");
-			List<string> _SB = new List<string>();
-			lock (_HaveRightsFor) { foreach (int i in _HaveRightsFor) _SB.Add(ExpandUID(i)); }
-			_SB.Sort();
-			foreach (string i in _SB)
+			List<string> uids = new List<string>();
+			lock (_HaveRightsFor) { foreach (int i in _HaveRightsFor) uids.Add(ExpandUID(i)); }
+			uids.Sort();
+			foreach (string uid in uids)
 			{
-				SB.Append(i);
+				SB.Append(uid);
 				SB.Append(";");
 			}
 			return SB.ToString();
@@ -232,17 +230,17 @@ namespace IOLicence
 					{
 						// Newlines and semicolons both separate items, so the first item must be
 						// the exact "v1" header or nothing is read.
-						string[] s = src.Split('\n', '\r', ';');
-						if (s.Length > 0 && s[0] == "v1")
+						string[] items = src.Split('\n', '\r', ';');
+						if (items.Length > 0 && items[0] == "v1")
 						{
 							int i;
-							for (i = 1; i < s.Length; i++)
+							for (i = 1; i < items.Length; i++)
 							{
-								string a = s[i].Trim();
+								string uid = items[i].Trim();
 								// Unlike AddRight, UIDs read here are not lowercased, so a
 								// mixed-case UID in the text will not match a lookup through the
 								// indexer.
-								if (a != "") _HaveRightsFor.Add(ShortenUID(a));
+								if (uid != "") _HaveRightsFor.Add(ShortenUID(uid));
 							}
 						}
 					}
