@@ -73,12 +73,12 @@ namespace logger
         {
             using (var ms = new MemoryStream())
             {
-                using (CryptoStream hashStream = new CryptoStream(ms, new ToBase64Transform(), CryptoStreamMode.Write))
+                using (CryptoStream base64Stream = new CryptoStream(ms, new ToBase64Transform(), CryptoStreamMode.Write))
                 {
-                    byte[] B = BitConverter.GetBytes(DateTime.UtcNow.Ticks);
-                    hashStream.Write(B, 0, B.Length);
-                    B = BitConverter.GetBytes(NUR);
-                    hashStream.Write(B, 0, B.Length);
+                    byte[] bytes = BitConverter.GetBytes(DateTime.UtcNow.Ticks);
+                    base64Stream.Write(bytes, 0, bytes.Length);
+                    bytes = BitConverter.GetBytes(NUR);
+                    base64Stream.Write(bytes, 0, bytes.Length);
                 }
                 // Base64 output is pure ASCII, so the ASCII decoding loses nothing.
                 this.SystemCtxId = Encoding.ASCII.GetString(ms.ToArray());
@@ -221,7 +221,7 @@ namespace logger
             {
                 DateTime dtWhen = DateTime.UtcNow;
 
-                String afUser = log._User == null ? "-" : log._User;
+                String user = log._User == null ? "-" : log._User;
                 String session = log._SessionID == null ? "-" : log._SessionID;
                 String remote = log._RemoteEndPoint == null ? "-" : log._RemoteEndPoint;
                 String ctx = log._CtxId == null ? "-" : log._CtxId;
@@ -269,7 +269,7 @@ namespace logger
                             Console.Write(" ");
                             Console.Write(log._CtxLogId);
                             Console.Write(" ");
-                            Console.Write(afUser);
+                            Console.Write(user);
                             Console.Write(" ");
 
                             _ColorConsoleOut.SetForeGroundColour(AdConsoleColors.Cyan);
@@ -319,7 +319,7 @@ namespace logger
                             Console.Write(" ");
                             Console.Write(log._CtxLogId);
                             Console.Write(" ");
-                            Console.Write(afUser);
+                            Console.Write(user);
                             Console.Write(" ");
                             Console.Write(ctx);
                             Console.Write(" : ");
@@ -333,27 +333,27 @@ namespace logger
                     {
                         string SEP = "\t";
 
-                        StringBuilder bf2 = new StringBuilder();
-                        bf2.Append(dtWhen);
-                        bf2.Append(SEP);
-                        bf2.Append(log._LogName);
-                        bf2.Append(SEP);
-                        bf2.Append(logLineLevel.ToString());
-                        bf2.Append(SEP);
-                        bf2.Append(remote);
-                        bf2.Append(SEP);
-                        bf2.Append(session);
-                        bf2.Append(SEP);
-                        bf2.Append(log._CtxLogId);
-                        bf2.Append(SEP);
-                        bf2.Append(afUser);
-                        bf2.Append(SEP);
-                        bf2.Append(ctx);
-                        bf2.Append(SEP);
-                        bf2.Append(txt);
+                        StringBuilder line = new StringBuilder();
+                        line.Append(dtWhen);
+                        line.Append(SEP);
+                        line.Append(log._LogName);
+                        line.Append(SEP);
+                        line.Append(logLineLevel.ToString());
+                        line.Append(SEP);
+                        line.Append(remote);
+                        line.Append(SEP);
+                        line.Append(session);
+                        line.Append(SEP);
+                        line.Append(log._CtxLogId);
+                        line.Append(SEP);
+                        line.Append(user);
+                        line.Append(SEP);
+                        line.Append(ctx);
+                        line.Append(SEP);
+                        line.Append(txt);
 
                         // Gestion de la taille des fichiers LOG
-                        if (_DiskLogSize + bf2.Length > _MaxLogFileSize)
+                        if (_DiskLogSize + line.Length > _MaxLogFileSize)
                         {
                             // faire une rotation des fichiers log
                             try
@@ -363,9 +363,9 @@ namespace logger
                                 DateTime dt = DateTime.UtcNow;
                                 // The old file becomes "name.yyyyMMddHHmmss"; a second rotation in
                                 // the same second replaces the earlier copy through the delete.
-                                string fileNR = String.Format("{0}.{1:D4}{2:D2}{3:D2}{4:D2}{5:D2}{6:D2}", this._LogFilename, dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second);
-                                File.Delete(fileNR);
-                                File.Move(this._LogFilename, fileNR);
+                                string rotatedFilename = String.Format("{0}.{1:D4}{2:D2}{3:D2}{4:D2}{5:D2}{6:D2}", this._LogFilename, dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second);
+                                File.Delete(rotatedFilename);
+                                File.Move(this._LogFilename, rotatedFilename);
                             }
                             finally
                             {
@@ -375,9 +375,9 @@ namespace logger
                                 this.RecordOnFile(this._LogFilename);
                             }
                         }
-                        _LogOutput.WriteLine(bf2.ToString());
+                        _LogOutput.WriteLine(line.ToString());
                         // The newline length is added because WriteLine appends it to the line.
-                        _DiskLogSize += bf2.Length + Environment.NewLine.Length;
+                        _DiskLogSize += line.Length + Environment.NewLine.Length;
 
                         // WARN and above are flushed at once so serious entries reach the disk
                         // even if the process stops before the buffer fills.
@@ -388,12 +388,12 @@ namespace logger
                     }
 
                     // ************** Ecriture pour erreur diag
-                    ULogCallbackHandler tt = LogsCallback;
-                    if (tt != null)
+                    ULogCallbackHandler callback = LogsCallback;
+                    if (callback != null)
                     {
                         // Listeners are given the raw logTxt and exception, not the flattened
                         // text, and they run inside the lock.
-                        tt(new LogLine(log, exception, dtWhen, log._LogName, logTxt, logLineLevel));
+                        callback(new LogLine(log, exception, dtWhen, log._LogName, logTxt, logLineLevel));
                     }
 
                 }
