@@ -16,7 +16,7 @@ namespace ImportationClient
         /// Guards the connection-failure handler so only the first failure shows a message and
         /// closes the form; later failure events are ignored.
         /// </summary>
-        private bool _EConnect = false;
+        private bool _EchecConnexionSignale = false;
         private Connexion _Connexion;
         private string _ParamXML = "";
         private string _ImportFichier = "";
@@ -33,9 +33,9 @@ namespace ImportationClient
             _Connexion = new Connexion(this);
             _Connexion.EvEchecConnection += (sender, e) =>
                 {
-                    if (!_EConnect)
+                    if (!_EchecConnexionSignale)
                     {
-                        _EConnect = true;
+                        _EchecConnexionSignale = true;
                         MessageBox.Show(this, "Erreur de connexion", "erreur", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         Close();
                     }

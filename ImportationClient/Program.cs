@@ -20,21 +20,21 @@ namespace ImportationClient
             }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            string _Nom = "";
-            string _Pw = "";
+            string Nom = "";
+            string Pw = "";
             // Without arguments 5 and 6, the connection targets the local machine on port 3000.
-            string _Adresse = "127.0.0.1";
-            string _Port = "3000";
+            string Adresse = "127.0.0.1";
+            string Port = "3000";
             if (Args.Length>2)
-                _Nom = Args[2];
+                Nom = Args[2];
             if (Args.Length>3)
-                _Pw = Args[3];
+                Pw = Args[3];
             if (Args.Length>4)
-                _Adresse = Args[4];
+                Adresse = Args[4];
             if (Args.Length>5)
-                _Port = Args[5];
+                Port = Args[5];
             // Arguments are positional, so a password can only be given after a user name.
-            Application.Run(new ImportClient(Args[0], Args[1], _Nom, _Pw, _Adresse, _Port));
+            Application.Run(new ImportClient(Args[0], Args[1], Nom, Pw, Adresse, Port));
         }
     }
 }

@@ -16,154 +16,152 @@ namespace ImportationClient.Client
         public static Instructions GetInstructionsClientFromString(String Text, ParamClient Param)
         {
             Instruction Ins;
-            String[] L;
-            System.Globalization.CultureInfo formatFrancais;
-            formatFrancais = new System.Globalization.CultureInfo("fr-FR");
-            L = Text.Split(Param.Separateur, Param.Encoding);
+            String[] Colonnes;
+            Colonnes = Text.Split(Param.Separateur, Param.Encoding);
             //check code ligne
-            if ((L.Length > Param.LigneClient) && (L[Param.LigneClient] == Param.CodeLigneClient))
+            if ((Colonnes.Length > Param.LigneClient) && (Colonnes[Param.LigneClient] == Param.CodeLigneClient))
             {
                 Instructions _ResultIns = new Instructions();
                 // The insert is always the first instruction, even in update mode.
                 Ins = new Instruction {TypeInstruction = eTypeInstruction.eTIInsertion, TypeObjet = "CLCLI", Code = "", TypeChamp = "E"};
                 _ResultIns.Add(Ins);
                 //IDENT
-                if (Param.Ident < L.Length)
-                    Ins.LChamp.Add("IDENT", L[Param.Ident].TrimEnd(' '));
+                if (Param.Ident < Colonnes.Length)
+                    Ins.LChamp.Add("IDENT", Colonnes[Param.Ident].TrimEnd(' '));
                 //NOM
-                if (Param.Nom < L.Length)
-                    Ins.LChamp.Add("NOM", L[Param.Nom].TrimEnd(' '));
+                if (Param.Nom < Colonnes.Length)
+                    Ins.LChamp.Add("NOM", Colonnes[Param.Nom].TrimEnd(' '));
                 //PRENOM
-                if (Param.Prenom < L.Length)
-                    Ins.LChamp.Add("PRENOM", L[Param.Prenom].TrimEnd(' '));
+                if (Param.Prenom < Colonnes.Length)
+                    Ins.LChamp.Add("PRENOM", Colonnes[Param.Prenom].TrimEnd(' '));
                 //TITRE
                 Ins.LChamp.Add("TITRE", "1");
                 //ADRESSE1
-                if (Param.Adresse1 < L.Length)
-                    Ins.LChamp.Add("ADRESSE1", L[Param.Adresse1].TrimEnd(' '));
+                if (Param.Adresse1 < Colonnes.Length)
+                    Ins.LChamp.Add("ADRESSE1", Colonnes[Param.Adresse1].TrimEnd(' '));
                 //ADRESSE2
-                if (Param.Adresse2 < L.Length)
-                    Ins.LChamp.Add("ADRESSE2", L[Param.Adresse2].TrimEnd(' '));
+                if (Param.Adresse2 < Colonnes.Length)
+                    Ins.LChamp.Add("ADRESSE2", Colonnes[Param.Adresse2].TrimEnd(' '));
                 //ADRESSE3
-                if (Param.Adresse3 < L.Length)
-                    Ins.LChamp.Add("ADRESSE3", L[Param.Adresse3].TrimEnd(' '));
+                if (Param.Adresse3 < Colonnes.Length)
+                    Ins.LChamp.Add("ADRESSE3", Colonnes[Param.Adresse3].TrimEnd(' '));
                 //CODEPOSTAL
-                if (Param.CodePostal < L.Length)
-                    Ins.LChamp.Add("CODEPOSTAL", L[Param.CodePostal].TrimEnd(' '));
+                if (Param.CodePostal < Colonnes.Length)
+                    Ins.LChamp.Add("CODEPOSTAL", Colonnes[Param.CodePostal].TrimEnd(' '));
                 //VILLE
-                if (Param.Ville < L.Length)
-                    Ins.LChamp.Add("VILLE", L[Param.Ville].TrimEnd(' '));
+                if (Param.Ville < Colonnes.Length)
+                    Ins.LChamp.Add("VILLE", Colonnes[Param.Ville].TrimEnd(' '));
                 //PAYS
-                if (Param.Pays < L.Length)
-                    Ins.LChamp.Add("PAYS", L[Param.Pays].TrimEnd(' '));
+                if (Param.Pays < Colonnes.Length)
+                    Ins.LChamp.Add("PAYS", Colonnes[Param.Pays].TrimEnd(' '));
                 //TELEPHONE
-                if (Param.Tel1 < L.Length)
-                    Ins.LChamp.Add("TELEPHONE", L[Param.Tel1].TrimEnd(' '));
+                if (Param.Tel1 < Colonnes.Length)
+                    Ins.LChamp.Add("TELEPHONE", Colonnes[Param.Tel1].TrimEnd(' '));
                 //TELEPHONE TRAVAIL
-                if (Param.Tel2 < L.Length)
-                    Ins.LChamp.Add("TELTRAVAIL", L[Param.Tel2].TrimEnd(' '));
+                if (Param.Tel2 < Colonnes.Length)
+                    Ins.LChamp.Add("TELTRAVAIL", Colonnes[Param.Tel2].TrimEnd(' '));
                 //TELEPHONE PORTABLE
-                if (Param.Tel3 < L.Length)
-                    Ins.LChamp.Add("TELPORTABLE", L[Param.Tel3].TrimEnd(' '));
+                if (Param.Tel3 < Colonnes.Length)
+                    Ins.LChamp.Add("TELPORTABLE", Colonnes[Param.Tel3].TrimEnd(' '));
                 //FAX
-                if (Param.Fax < L.Length)
-                    Ins.LChamp.Add("FAX", L[Param.Fax].TrimEnd(' '));
+                if (Param.Fax < Colonnes.Length)
+                    Ins.LChamp.Add("FAX", Colonnes[Param.Fax].TrimEnd(' '));
                 //MAIL
-                if (Param.Mail < L.Length)
-                    Ins.LChamp.Add("MAIL", L[Param.Mail].TrimEnd(' '));
+                if (Param.Mail < Colonnes.Length)
+                    Ins.LChamp.Add("MAIL", Colonnes[Param.Mail].TrimEnd(' '));
                 //SEXE
-                if (Param.Sexe < L.Length)
-                    Ins.LChamp.Add("SEXE", L[Param.Sexe].TrimEnd(' '));
+                if (Param.Sexe < Colonnes.Length)
+                    Ins.LChamp.Add("SEXE", Colonnes[Param.Sexe].TrimEnd(' '));
                 //DATEN1
-                if ((Param.Jour1 < L.Length) && (Param.Mois1 < L.Length) && (Param.Annee1 < L.Length))
-                    Ins.LChamp.Add("DATEN1", L[Param.Annee1] + "/" + L[Param.Mois1] + "/" + L[Param.Jour1]);
+                if ((Param.Jour1 < Colonnes.Length) && (Param.Mois1 < Colonnes.Length) && (Param.Annee1 < Colonnes.Length))
+                    Ins.LChamp.Add("DATEN1", Colonnes[Param.Annee1] + "/" + Colonnes[Param.Mois1] + "/" + Colonnes[Param.Jour1]);
                 //DATEN2
-                if ((Param.Jour2 < L.Length) && (Param.Mois2 < L.Length) && (Param.Annee2 < L.Length))
-                    Ins.LChamp.Add("DATEN2", L[Param.Annee2] + "/" + L[Param.Mois2] + "/" + L[Param.Jour2]);
+                if ((Param.Jour2 < Colonnes.Length) && (Param.Mois2 < Colonnes.Length) && (Param.Annee2 < Colonnes.Length))
+                    Ins.LChamp.Add("DATEN2", Colonnes[Param.Annee2] + "/" + Colonnes[Param.Mois2] + "/" + Colonnes[Param.Jour2]);
                 //DATEN3
-                if ((Param.Jour3 < L.Length) && (Param.Mois3 < L.Length) && (Param.Annee3 < L.Length))
-                    Ins.LChamp.Add("DATEN3", L[Param.Annee3] + "/" + L[Param.Mois3] + "/" + L[Param.Jour3]);
+                if ((Param.Jour3 < Colonnes.Length) && (Param.Mois3 < Colonnes.Length) && (Param.Annee3 < Colonnes.Length))
+                    Ins.LChamp.Add("DATEN3", Colonnes[Param.Annee3] + "/" + Colonnes[Param.Mois3] + "/" + Colonnes[Param.Jour3]);
                 //DATECREATIONCLIENT
-                if (Param.DateCreation < L.Length)
+                if (Param.DateCreation < Colonnes.Length)
                 {
                     // With DateInternational, day/month/year becomes year/month/day, e.g.
                     // 05/03/2020 gives 2020/03/05; a value without exactly three parts is left
                     // out.
                     if (Param.DateInternational)
                     {
-                        string[] V = L[Param.DateCreation].Split('/');
-                        if (V.Length == 3)
+                        string[] PartiesDate = Colonnes[Param.DateCreation].Split('/');
+                        if (PartiesDate.Length == 3)
                         {
-                            Ins.LChamp.Add("DATECREATIONCLIENT", V[2] + '/' + V[1] + '/' + V[0]);
+                            Ins.LChamp.Add("DATECREATIONCLIENT", PartiesDate[2] + '/' + PartiesDate[1] + '/' + PartiesDate[0]);
                         }
                     }
                     else
-                        Ins.LChamp.Add("DATECREATIONCLIENT", L[Param.DateCreation]);
+                        Ins.LChamp.Add("DATECREATIONCLIENT", Colonnes[Param.DateCreation]);
                 }
                 //DATEVALIDITE
-                if (Param.DateValidite < L.Length)
+                if (Param.DateValidite < Colonnes.Length)
                 {
                     if (Param.DateInternational)
                     {
-                        string[] V = L[Param.DateValidite].Split('/');
-                        if (V.Length == 3)
+                        string[] PartiesDate = Colonnes[Param.DateValidite].Split('/');
+                        if (PartiesDate.Length == 3)
                         {
-                            Ins.LChamp.Add("DATEVALIDITE", V[2] + '/' + V[1] + '/' + V[0]);
+                            Ins.LChamp.Add("DATEVALIDITE", PartiesDate[2] + '/' + PartiesDate[1] + '/' + PartiesDate[0]);
                         }
                     }
                     else
-                        Ins.LChamp.Add("DATEVALIDITE", L[Param.DateValidite]);
+                        Ins.LChamp.Add("DATEVALIDITE", Colonnes[Param.DateValidite]);
                 }
                 //CRITERE1
-                if (Param.Critere1 < L.Length)
-                    Ins.LChamp.Add("CRITERE1", L[Param.Critere1].TrimEnd(' '));
+                if (Param.Critere1 < Colonnes.Length)
+                    Ins.LChamp.Add("CRITERE1", Colonnes[Param.Critere1].TrimEnd(' '));
                 //CRITERE2
-                if (Param.Critere2 < L.Length)
-                    Ins.LChamp.Add("CRITERE2", L[Param.Critere2].TrimEnd(' '));
+                if (Param.Critere2 < Colonnes.Length)
+                    Ins.LChamp.Add("CRITERE2", Colonnes[Param.Critere2].TrimEnd(' '));
                 //CRITERE3
-                if (Param.Critere3 < L.Length)
-                    Ins.LChamp.Add("CRITERE3", L[Param.Critere3].TrimEnd(' '));
+                if (Param.Critere3 < Colonnes.Length)
+                    Ins.LChamp.Add("CRITERE3", Colonnes[Param.Critere3].TrimEnd(' '));
                 //MEMO
-                if (Param.Memo < L.Length)
-                    Ins.LChamp.Add("MEMO", L[Param.Memo].TrimEnd(' '));
+                if (Param.Memo < Colonnes.Length)
+                    Ins.LChamp.Add("MEMO", Colonnes[Param.Memo].TrimEnd(' '));
                 //MAGASIN
-                if (Param.Magasin < L.Length)
-                    Ins.LChamp.Add("CENTRALE", L[Param.Magasin].TrimEnd(' '));
+                if (Param.Magasin < Colonnes.Length)
+                    Ins.LChamp.Add("CENTRALE", Colonnes[Param.Magasin].TrimEnd(' '));
                 //TYPECARTE
-                if (Param.TypeCarte < L.Length)
-                    Ins.LChamp.Add("TYPECARTE", L[Param.TypeCarte].TrimEnd(' '));
+                if (Param.TypeCarte < Colonnes.Length)
+                    Ins.LChamp.Add("TYPECARTE", Colonnes[Param.TypeCarte].TrimEnd(' '));
                 //NARTICLE
-                if (Param.NArticle < L.Length)
-                    Ins.LChamp.Add("NARTICLE", L[Param.NArticle].TrimEnd(' '));
+                if (Param.NArticle < Colonnes.Length)
+                    Ins.LChamp.Add("NARTICLE", Colonnes[Param.NArticle].TrimEnd(' '));
                 //VENTE
-                if (Param.Vente < L.Length)
-                    Ins.LChamp.Add("VENTE", L[Param.Vente].TrimEnd(' '));
+                if (Param.Vente < Colonnes.Length)
+                    Ins.LChamp.Add("VENTE", Colonnes[Param.Vente].TrimEnd(' '));
                 //NPASSAGE
-                if (Param.NPassage < L.Length)
-                    Ins.LChamp.Add("NPASSAGE", L[Param.NPassage].TrimEnd(' '));
+                if (Param.NPassage < Colonnes.Length)
+                    Ins.LChamp.Add("NPASSAGE", Colonnes[Param.NPassage].TrimEnd(' '));
                 //MONTANTCADEAUX
-                if (Param.MontantCadeaux < L.Length)
-                    Ins.LChamp.Add("MONTANTCADEAUX", L[Param.MontantCadeaux].TrimEnd(' '));
+                if (Param.MontantCadeaux < Colonnes.Length)
+                    Ins.LChamp.Add("MONTANTCADEAUX", Colonnes[Param.MontantCadeaux].TrimEnd(' '));
                 //NPOINT
-                if (Param.NPoint < L.Length)
-                    Ins.LChamp.Add("NPOINT", L[Param.NPoint].TrimEnd(' '));
+                if (Param.NPoint < Colonnes.Length)
+                    Ins.LChamp.Add("NPOINT", Colonnes[Param.NPoint].TrimEnd(' '));
                 //TVENTE
-                if (Param.TVente < L.Length)
-                    Ins.LChamp.Add("TVENTE", L[Param.TVente].TrimEnd(' '));
+                if (Param.TVente < Colonnes.Length)
+                    Ins.LChamp.Add("TVENTE", Colonnes[Param.TVente].TrimEnd(' '));
                 //TARTICLE
-                if (Param.TArticle < L.Length)
-                    Ins.LChamp.Add("TARTICLE", L[Param.TArticle].TrimEnd(' '));
+                if (Param.TArticle < Colonnes.Length)
+                    Ins.LChamp.Add("TARTICLE", Colonnes[Param.TArticle].TrimEnd(' '));
                 //TPASSAGE
-                if (Param.TPassage < L.Length)
-                    Ins.LChamp.Add("TPASSAGE", L[Param.TPassage].TrimEnd(' '));
+                if (Param.TPassage < Colonnes.Length)
+                    Ins.LChamp.Add("TPASSAGE", Colonnes[Param.TPassage].TrimEnd(' '));
                 //PRESTATION
-                if (Param.PRem < L.Length)
-                    Ins.LChamp.Add("PRESTATION", L[Param.PRem].TrimEnd(' '));
+                if (Param.PRem < Colonnes.Length)
+                    Ins.LChamp.Add("PRESTATION", Colonnes[Param.PRem].TrimEnd(' '));
                 //EAN
                 string Ean = "";
                 // EAN is always sent, as an empty string when its column is missing.
-                if (Param.Ean < L.Length)
-                    Ean = L[Param.Ean].TrimEnd(' ');
+                if (Param.Ean < Colonnes.Length)
+                    Ean = Colonnes[Param.Ean].TrimEnd(' ');
                 if (Param.CalCulKeyEAN)
                 {
                     // A non-empty code shorter than 12 characters is padded with five spaces and
@@ -176,147 +174,147 @@ namespace ImportationClient.Client
                 // Commas become dots, e.g. 123,4 gives 123.4.
                 Ins.LChamp.Add("EAN", Ean.Replace(',','.'));
                 //PASSWORD
-                if (Param.MotDePasse < L.Length)
-                    Ins.LChamp.Add("PASSWORD", L[Param.MotDePasse].TrimEnd(' '));
+                if (Param.MotDePasse < Colonnes.Length)
+                    Ins.LChamp.Add("PASSWORD", Colonnes[Param.MotDePasse].TrimEnd(' '));
 
                 // Update mode sends three instructions: insert, an if-not-exist check on IDENT,
                 // then an update keyed on IDENT.
                 if (Param.UpdateClient)
                 {
-                    Instruction InsU;
+                    Instruction InsIfNotExist;
                     _ResultIns = new Instructions();
                     _ResultIns.Add(Ins);
-                    InsU = new Instruction();
-                    InsU.TypeInstruction = eTypeInstruction.eTIIfNotExist;
-                    InsU.TypeObjet = "CLCLI";
-                    InsU.Code = "";
-                    InsU.TypeChamp = "S";
-                    InsU.LChamp = new ChampCollection();
+                    InsIfNotExist = new Instruction();
+                    InsIfNotExist.TypeInstruction = eTypeInstruction.eTIIfNotExist;
+                    InsIfNotExist.TypeObjet = "CLCLI";
+                    InsIfNotExist.Code = "";
+                    InsIfNotExist.TypeChamp = "S";
+                    InsIfNotExist.LChamp = new ChampCollection();
                     // Reading IDENT here assumes the Ident column was present in the line.
-                    InsU.LChamp.Add("IDENT", Ins.LChamp["IDENT"].Valeur);
-                    Instruction InsUp;
-                    InsUp = new Instruction();
-                    InsUp.TypeInstruction = eTypeInstruction.eTIUpDate;
-                    InsUp.TypeObjet = "CLCLI";
-                    InsUp.Code = "";
-                    InsUp.TypeChamp = "S";
-                    InsUp.LChamp = new ChampCollection();
-                    InsUp.LChamp.Add("IDENT", Ins.LChamp["IDENT"].Valeur);
+                    InsIfNotExist.LChamp.Add("IDENT", Ins.LChamp["IDENT"].Valeur);
+                    Instruction InsUpdate;
+                    InsUpdate = new Instruction();
+                    InsUpdate.TypeInstruction = eTypeInstruction.eTIUpDate;
+                    InsUpdate.TypeObjet = "CLCLI";
+                    InsUpdate.Code = "";
+                    InsUpdate.TypeChamp = "S";
+                    InsUpdate.LChamp = new ChampCollection();
+                    InsUpdate.LChamp.Add("IDENT", Ins.LChamp["IDENT"].Valeur);
                     // The update touches only fields whose column exists in this line, matching
                     // what the insert filled in.
-                    piu_Referencier.Common.UpdateFields Par=new piu_Referencier.Common.UpdateFields();
-                    if (Param.DateCreation < L.Length)
-                        Par.Add("DATECREATIONCLIENT");
-                    if (Param.Nom < L.Length)
-                        Par.Add("NOM");
-                    if (Param.Prenom < L.Length)
-                        Par.Add("PRENOM");
-                    if (Param.Adresse1 < L.Length)
-                        Par.Add("ADRESSE1");
-                    if (Param.Adresse2 < L.Length)
-                        Par.Add("ADRESSE2");
-                    if (Param.Adresse3 < L.Length)
-                        Par.Add("ADRESSE3");
-                    if (Param.CodePostal < L.Length)
-                        Par.Add("CODEPOSTAL");
-                    if (Param.Ville < L.Length)
-                        Par.Add("VILLE");
-                    if (Param.Pays < L.Length)
-                        Par.Add("PAYS");
-                    if (Param.Tel1 < L.Length)
-                        Par.Add("TELEPHONE");
-                    if (Param.Tel2 < L.Length)
-                        Par.Add("TELTRAVAIL");
-                    if (Param.Tel3 < L.Length)
-                        Par.Add("TELPORTABLE");
-                    if (Param.Fax < L.Length)
-                        Par.Add("FAX");
-                    if (Param.Mail < L.Length)
+                    piu_Referencier.Common.UpdateFields ChampsMisAJour=new piu_Referencier.Common.UpdateFields();
+                    if (Param.DateCreation < Colonnes.Length)
+                        ChampsMisAJour.Add("DATECREATIONCLIENT");
+                    if (Param.Nom < Colonnes.Length)
+                        ChampsMisAJour.Add("NOM");
+                    if (Param.Prenom < Colonnes.Length)
+                        ChampsMisAJour.Add("PRENOM");
+                    if (Param.Adresse1 < Colonnes.Length)
+                        ChampsMisAJour.Add("ADRESSE1");
+                    if (Param.Adresse2 < Colonnes.Length)
+                        ChampsMisAJour.Add("ADRESSE2");
+                    if (Param.Adresse3 < Colonnes.Length)
+                        ChampsMisAJour.Add("ADRESSE3");
+                    if (Param.CodePostal < Colonnes.Length)
+                        ChampsMisAJour.Add("CODEPOSTAL");
+                    if (Param.Ville < Colonnes.Length)
+                        ChampsMisAJour.Add("VILLE");
+                    if (Param.Pays < Colonnes.Length)
+                        ChampsMisAJour.Add("PAYS");
+                    if (Param.Tel1 < Colonnes.Length)
+                        ChampsMisAJour.Add("TELEPHONE");
+                    if (Param.Tel2 < Colonnes.Length)
+                        ChampsMisAJour.Add("TELTRAVAIL");
+                    if (Param.Tel3 < Colonnes.Length)
+                        ChampsMisAJour.Add("TELPORTABLE");
+                    if (Param.Fax < Colonnes.Length)
+                        ChampsMisAJour.Add("FAX");
+                    if (Param.Mail < Colonnes.Length)
                     {
                         // With UpdateMailDisable, MAIL_OLD is listed instead of MAIL.
                         if (!Param.UpdateMailDisable)
-                            Par.Add("MAIL");
+                            ChampsMisAJour.Add("MAIL");
                         else
-                            Par.Add("MAIL_OLD");
+                            ChampsMisAJour.Add("MAIL_OLD");
                     }
-                    if (Param.Sexe < L.Length)
-                        Par.Add("SEXE");
-                    if ((Param.Jour1 < L.Length) && (Param.Mois1 < L.Length) && (Param.Annee1 < L.Length))
-                        Par.Add("DATEN1");
-                    if ((Param.Jour2 < L.Length) && (Param.Mois2 < L.Length) && (Param.Annee2 < L.Length))
-                        Par.Add("DATEN2");
-                    if ((Param.Jour3 < L.Length) && (Param.Mois3 < L.Length) && (Param.Annee3 < L.Length))
-                        Par.Add("DATEN3");
-                    if (Param.Critere1 < L.Length)
-                        Par.Add("CRITERE1");
-                    if (Param.Critere2 < L.Length)
-                        Par.Add("CRITERE2");
-                    if (Param.Critere3 < L.Length)
-                        Par.Add("CRITERE3");
-                    if (Param.Memo < L.Length)
-                        Par.Add("MEMO");
-                    if (Param.Magasin < L.Length)
-                        Par.Add("CENTRALE");
-                    if (Param.TypeCarte < L.Length)
-                        Par.Add("TYPECARTE");
-                    if (Param.DateValidite < L.Length)
-                        Par.Add("DATEVALIDITE");
-                    if (Param.NArticle < L.Length)
+                    if (Param.Sexe < Colonnes.Length)
+                        ChampsMisAJour.Add("SEXE");
+                    if ((Param.Jour1 < Colonnes.Length) && (Param.Mois1 < Colonnes.Length) && (Param.Annee1 < Colonnes.Length))
+                        ChampsMisAJour.Add("DATEN1");
+                    if ((Param.Jour2 < Colonnes.Length) && (Param.Mois2 < Colonnes.Length) && (Param.Annee2 < Colonnes.Length))
+                        ChampsMisAJour.Add("DATEN2");
+                    if ((Param.Jour3 < Colonnes.Length) && (Param.Mois3 < Colonnes.Length) && (Param.Annee3 < Colonnes.Length))
+                        ChampsMisAJour.Add("DATEN3");
+                    if (Param.Critere1 < Colonnes.Length)
+                        ChampsMisAJour.Add("CRITERE1");
+                    if (Param.Critere2 < Colonnes.Length)
+                        ChampsMisAJour.Add("CRITERE2");
+                    if (Param.Critere3 < Colonnes.Length)
+                        ChampsMisAJour.Add("CRITERE3");
+                    if (Param.Memo < Colonnes.Length)
+                        ChampsMisAJour.Add("MEMO");
+                    if (Param.Magasin < Colonnes.Length)
+                        ChampsMisAJour.Add("CENTRALE");
+                    if (Param.TypeCarte < Colonnes.Length)
+                        ChampsMisAJour.Add("TYPECARTE");
+                    if (Param.DateValidite < Colonnes.Length)
+                        ChampsMisAJour.Add("DATEVALIDITE");
+                    if (Param.NArticle < Colonnes.Length)
                     {
-                        Par.Add("NARTICLE");
+                        ChampsMisAJour.Add("NARTICLE");
                         // NARTICLE and NPOINT each also list a companion field, NARTICLEA and
                         // PNPOINT.
-                        Par.Add("NARTICLEA");
+                        ChampsMisAJour.Add("NARTICLEA");
                     }
-                    if (Param.Vente < L.Length)
-                        Par.Add("VENTE");
-                    if (Param.NPassage < L.Length)
-                        Par.Add("NPASSAGE");
-                    if (Param.MontantCadeaux < L.Length)
-                        Par.Add("MONTANTCADEAUX");
-                    if (Param.NPoint < L.Length)
+                    if (Param.Vente < Colonnes.Length)
+                        ChampsMisAJour.Add("VENTE");
+                    if (Param.NPassage < Colonnes.Length)
+                        ChampsMisAJour.Add("NPASSAGE");
+                    if (Param.MontantCadeaux < Colonnes.Length)
+                        ChampsMisAJour.Add("MONTANTCADEAUX");
+                    if (Param.NPoint < Colonnes.Length)
                     {
-                        Par.Add("NPOINT");
-                        Par.Add("PNPOINT");
+                        ChampsMisAJour.Add("NPOINT");
+                        ChampsMisAJour.Add("PNPOINT");
                     }
-                    if (Param.TVente < L.Length)
-                        Par.Add("TVENTE");
-                    if (Param.TArticle < L.Length)
-                        Par.Add("TARTICLE");
-                    if (Param.TPassage < L.Length)
-                        Par.Add("TPASSAGE");
-                    if (Param.PRem < L.Length)
-                        Par.Add("PRESTATION");
-                    if (Param.Ean < L.Length)
-                        Par.Add("EAN");
-                    if (Param.MotDePasse < L.Length)
-                        Par.Add("PASSWORD");
+                    if (Param.TVente < Colonnes.Length)
+                        ChampsMisAJour.Add("TVENTE");
+                    if (Param.TArticle < Colonnes.Length)
+                        ChampsMisAJour.Add("TARTICLE");
+                    if (Param.TPassage < Colonnes.Length)
+                        ChampsMisAJour.Add("TPASSAGE");
+                    if (Param.PRem < Colonnes.Length)
+                        ChampsMisAJour.Add("PRESTATION");
+                    if (Param.Ean < Colonnes.Length)
+                        ChampsMisAJour.Add("EAN");
+                    if (Param.MotDePasse < Colonnes.Length)
+                        ChampsMisAJour.Add("PASSWORD");
 
                     piu_Referencier.Common.UpdateField UpFld;
                     UpFld = new piu_Referencier.Common.UpdateField();
                     // These four fields always use the "+" operator, whatever the line holds.
                     UpFld.FieldName = "GROUPES";
                     UpFld.OperatorType = "+";
-                    Par.Add(UpFld);
+                    ChampsMisAJour.Add(UpFld);
                     UpFld = new piu_Referencier.Common.UpdateField();
                     UpFld.FieldName = "VENTELIB";
                     UpFld.OperatorType = "+";
-                    Par.Add(UpFld);
+                    ChampsMisAJour.Add(UpFld);
                     UpFld = new piu_Referencier.Common.UpdateField();
                     UpFld.FieldName = "ARTICLELIB";
                     UpFld.OperatorType = "+";
-                    Par.Add(UpFld);
+                    ChampsMisAJour.Add(UpFld);
                     UpFld = new piu_Referencier.Common.UpdateField();
                     UpFld.FieldName = "CADEAULIB";
                     UpFld.OperatorType = "+";
-                    Par.Add(UpFld);
+                    ChampsMisAJour.Add(UpFld);
 
 
                     // The field list travels as one "/"-separated string in the PARAM field of the
                     // update.
-                    InsUp.LChamp.Add("PARAM", Par.ToString("/", false, false, true, true, true, false));
-                    _ResultIns.Add(InsU);
-                    _ResultIns.Add(InsUp);
+                    InsUpdate.LChamp.Add("PARAM", ChampsMisAJour.ToString("/", false, false, true, true, true, false));
+                    _ResultIns.Add(InsIfNotExist);
+                    _ResultIns.Add(InsUpdate);
                 }
                 return _ResultIns;
             }

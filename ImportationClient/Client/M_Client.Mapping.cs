@@ -39,30 +39,28 @@ namespace ImportationClient.Client
             if (!File.Exists(Url))
                 throw new Exception("Attention le fichier '" + Url + "' n'existe pas.");
 
-            System.Globalization.CultureInfo formatFrancais;
-            formatFrancais = new System.Globalization.CultureInfo("fr-FR");
+            System.Globalization.CultureInfo formatFrancais = new System.Globalization.CultureInfo("fr-FR");
             System.Globalization.CultureInfo oldCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
             System.Globalization.CultureInfo oldUICulture = System.Threading.Thread.CurrentThread.CurrentUICulture;
             // Parsing runs under fr-FR; the finally block restores the caller's cultures on every
             // exit, including cancel, parse failure and read errors.
             System.Threading.Thread.CurrentThread.CurrentCulture = formatFrancais;
             System.Threading.Thread.CurrentThread.CurrentUICulture = formatFrancais;
-            Instructions _LstResultIns = null;
+            Instructions l_Instructions = null;
             try
             {
                 using (StreamReader Reader = new StreamReader(Url, _Encoding(Param.ParamClient.Encoding)))
                 {
                     // Progress is measured in bytes against the file length.
-                    Step.PrepareData((double)Reader.BaseStream.Length)
-                        ;
-                    String SCommande;
+                    Step.PrepareData(Reader.BaseStream.Length);
+                    String l_Ligne;
                     Instructions InsDetail;
-                    int _NoLigne = 0;
+                    int l_NoLigne = 0;
                     // Lines with an index below LigneEntete + LigneClient are skipped; for example 1
                     // and 0 skip only the first line.
-                    int _LigneDebutClient = Param.ParamClient.LigneEntete+Param.ParamClient.LigneClient;
-                    _LstResultIns = new Instructions();
-                    while ((SCommande = Reader.ReadLine()) != null)
+                    int l_LigneDebutClient = Param.ParamClient.LigneEntete+Param.ParamClient.LigneClient;
+                    l_Instructions = new Instructions();
+                    while ((l_Ligne = Reader.ReadLine()) != null)
                     {
                         if (Source.NeedCancel)
                         {
@@ -71,25 +69,25 @@ namespace ImportationClient.Client
                         }
                         // Adds 2 per line for a CR LF terminator, so the total is approximate for
                         // other line endings or multi-byte text.
-                        Step.Data += (SCommande.Length+2);
+                        Step.Data += (l_Ligne.Length+2);
                         // Percentage with one decimal: 512 of 2048 bytes gives 250 / 10, shown as 25%.
                         Step.AddLib((Convert.ToInt32((((double)Step.Data/(double)Step.LastProData)*1000)))/10.0 + @"%");
-                        if (_NoLigne >= _LigneDebutClient)
+                        if (l_NoLigne >= l_LigneDebutClient)
                         {
                             try
                             {
-                                InsDetail = Common.GetInstructionsClientFromString(SCommande, Param.ParamClient);
+                                InsDetail = Common.GetInstructionsClientFromString(l_Ligne, Param.ParamClient);
                             }
                             catch (Exception err)
                             {
                                 // The line number in the message counts from 0, including header
                                 // lines.
-                                throw new Exception("Ligne " + _NoLigne + " ne contient pas une instruction valide\n" + SCommande + "\n" + err.Message, err);
+                                throw new Exception("Ligne " + l_NoLigne + " ne contient pas une instruction valide\n" + l_Ligne + "\n" + err.Message, err);
                             }
                             if (InsDetail != null)
-                                _LstResultIns.AddRange(InsDetail);
+                                l_Instructions.AddRange(InsDetail);
                         }
-                        _NoLigne++;
+                        l_NoLigne++;
 
                     }
                 }
@@ -100,7 +98,7 @@ namespace ImportationClient.Client
                 System.Threading.Thread.CurrentThread.CurrentUICulture = oldUICulture;
             }
 
-            return _LstResultIns;
+            return l_Instructions;
 
         }
 }

@@ -50,7 +50,7 @@ namespace ImportationClient.Client
         List<string> _Liste;
 
 
-        public Instructions Load(string NonFichier, Traitment Traitment, ProgressStep ProgressStep)
+        public Instructions Load(string NomFichier, Traitment Traitment, ProgressStep ProgressStep)
         {
             this._Membre = SGBDM.ListeConnexions.BaseSchema.ReturnObject("membre");
             this._Adresses = SGBDM.ListeConnexions.BaseSchema.ReturnObject("adresses");
@@ -73,7 +73,7 @@ namespace ImportationClient.Client
 
             lock (this)
             {
-                FileInfo File = new FileInfo(NonFichier);
+                FileInfo File = new FileInfo(NomFichier);
                 if (ProgressStep != null)
                 {
                     Traitment.Stats.ChangeToStep(0, File.Length);
@@ -112,7 +112,7 @@ namespace ImportationClient.Client
                 l_Reader.Execute(Traitment);
 
                 Instructions l_Instruction = new Instructions();
-                using (StreamReader l_StreamReader = new StreamReader(NonFichier, _Encoding(_ParamClient.Encoding)))
+                using (StreamReader l_StreamReader = new StreamReader(NomFichier, _Encoding(_ParamClient.Encoding)))
                 {
                     for (int i = 0; i < _ParamClient.LigneEntete; i++)
                     {
@@ -136,7 +136,7 @@ namespace ImportationClient.Client
                             {
                                 if (_ParamClient.CodeLigneClient.ToLower() != _Liste[_ParamClient.LigneClient - 1].ToLower()) continue;
                             }
-                            l_Instruction.Add(this.ContructionClient(Traitment));
+                            l_Instruction.Add(this.ConstructionClient(Traitment));
                         }
                         if (ProgressStep != null) 
                         {
@@ -171,9 +171,9 @@ namespace ImportationClient.Client
             }
         }
 
-        private string _ALaBonneTaille(string Donnne, DescriptionChamp DChamp)
+        private string _ALaBonneTaille(string Donnee, DescriptionChamp DChamp)
         {
-            return Donnne.Substring(0, Math.Min(Convert.ToInt32(DChamp.Taille), Donnne.Length));
+            return Donnee.Substring(0, Math.Min(Convert.ToInt32(DChamp.Taille), Donnee.Length));
         }
 
         private string _Champ(int Position, DescriptionChamp DChamp)
@@ -456,7 +456,7 @@ namespace ImportationClient.Client
             return Retour;
         }
 
-        private Instructions ContructionClient(Traitment Traitment)
+        private Instructions ConstructionClient(Traitment Traitment)
         {
             string NoMembre = "";
             TFamilleClient FamilleClient = null;
@@ -469,7 +469,7 @@ namespace ImportationClient.Client
             else
             {
                 string l_Ean = this.ReEan();
-                bool Test = true;
+                bool EanUtilisable = true;
                 SQLDirectReader l_ReaderEan = new SQLDirectReader(SGBDM.ListeConnexions, string.Format(@"SELECT cc.no_carte, ca.no_membre FROM carte AS ca
                                                                                                           LEFT JOIN codecarte AS cc ON(ca.no_carte = cc.no_carte)
                                                                                                           LEFT JOIN code AS c ON(c.no_code = cc.no_code)
@@ -482,7 +482,7 @@ namespace ImportationClient.Client
                     {
                         if (!SqlDataResult.DataReader.IsDBNull(0) && SqlDataResult.DataReader.IsDBNull(1))
                         {
-                            Test = false;
+                            EanUtilisable = false;
                         }
                         else
                         {
@@ -493,7 +493,7 @@ namespace ImportationClient.Client
 
                 l_ReaderEan.Execute(Traitment);
 
-                if (!Test) return new Instructions();
+                if (!EanUtilisable) return new Instructions();
 
                 if (NoMembre == "")
                 {
