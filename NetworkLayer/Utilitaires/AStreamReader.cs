@@ -108,13 +108,13 @@ namespace NetworkLayer.Utilitaires
          while (!this._EndOfFile || this._PositionInBuffer >= 0)
          {
             int start = this._PositionInBuffer;
-            bool nltofound = false;
+            bool breakFound = false;
 
-            while (!nltofound && this._PositionInBuffer >= 0 && this._BufferValidLen > 0)
+            while (!breakFound && this._PositionInBuffer >= 0 && this._BufferValidLen > 0)
             {
                if (this._Buffer[this._PositionInBuffer] == 0xA || this._Buffer[this._PositionInBuffer] == 0xD)
                {
-                  nltofound = true;
+                  breakFound = true;
                   break;
                }
                this._PositionInBuffer--;
@@ -131,7 +131,7 @@ namespace NetworkLayer.Utilitaires
                retour.InsertRange( 0, retstr);
             }
 
-            if (nltofound)
+            if (breakFound)
             {
                // A CRLF pair seen backwards is LF then CR; skip the CR too. If the LF sat at index
                // 0, the CR may end the previous block, so remember to skip it there. A break at the
@@ -206,13 +206,13 @@ namespace NetworkLayer.Utilitaires
          while (!this._EndOfFile || this._PositionInBuffer < this._BufferValidLen)
          {
             int start = this._PositionInBuffer;
-            bool nltofound = false;
+            bool breakFound = false;
 
-            while (!nltofound && this._PositionInBuffer < this._BufferValidLen)
+            while (!breakFound && this._PositionInBuffer < this._BufferValidLen)
             {
                if (this._Buffer[this._PositionInBuffer] == 0xA || this._Buffer[this._PositionInBuffer] == 0xD)
                {
-                  nltofound = true;
+                  breakFound = true;
                   break;
                }
                this._PositionInBuffer++;
@@ -226,7 +226,7 @@ namespace NetworkLayer.Utilitaires
                   retour.Append( cars, 0, nbCharDecoded);
             }
 
-            if (nltofound)
+            if (breakFound)
             {
                // Consumes the LF of a CRLF; if the CR was the last byte of the block, the LF is
                // read from the stream now, so that the end of the file is known.

@@ -84,8 +84,8 @@ namespace NetworkLayer.Utilitaires
         public string DownloadFile(string Url, string OutPath = "")
         {
             int attempt = 0;
-            bool loop = false;
-            while (!loop)
+            bool done = false;
+            while (!done)
             {
                 try
                 {
@@ -94,9 +94,6 @@ namespace NetworkLayer.Utilitaires
                     {
                         string filename = string.Empty;
                         var disposition = ResponseHeaders["content-disposition"];
-                        // 0 when the content-length header is absent (a chunked answer).
-                        long remote_length;
-                        long.TryParse(ResponseHeaders["content-length"], out remote_length);
 
                         if (!string.IsNullOrEmpty(disposition))
                         {
@@ -136,7 +133,6 @@ namespace NetworkLayer.Utilitaires
                             }
                         }
 
-                        long total = 0;
                         // FileMode.Create truncates an existing file, so each retry starts the
                         // file over from the beginning.
                         using (var dest = File.Open(out_name, FileMode.Create, FileAccess.Write))
@@ -150,9 +146,6 @@ namespace NetworkLayer.Utilitaires
 
                                 // Read some bytes from stream
                                 bytesRead = stream.Read(block, 0, 4096);
-                                total += bytesRead;
-
-                                var percent = remote_length > 0 ? (int)Math.Round(((decimal)total / (decimal)remote_length) * 100) : 100;
 
                                 // When no data was read, we do not need to do anything more
                                 if (bytesRead > 0)
@@ -161,7 +154,7 @@ namespace NetworkLayer.Utilitaires
                                 }
                                 else
                                 {
-                                    loop = true;
+                                    done = true;
                                 }
                             }
                         }
@@ -185,19 +178,17 @@ namespace NetworkLayer.Utilitaires
         public static string GetFileName(string Url)
         {
             int attempt = 0;
-            bool loop = false;
-            while (!loop)
+            bool done = false;
+            while (!done)
             {
                 try
                 {
                     // Issue request and get stream
-                    using (var request = new WebClient())
-                    using (var stream = request.OpenRead(Url))
+                    using (var client = new WebClient())
+                    using (var stream = client.OpenRead(Url))
                     {
                         string filename = string.Empty;
-                        var disposition = request.ResponseHeaders["content-disposition"];
-                        long remote_length;
-                        long.TryParse(request.ResponseHeaders["content-length"], out remote_length);
+                        var disposition = client.ResponseHeaders["content-disposition"];
 
                         if (!string.IsNullOrEmpty(disposition))
                         {

@@ -143,8 +143,8 @@ namespace NetworkLayer.Utilitaires
 
                             ReceivedMsgArgs args = new ReceivedMsgArgs(msg) ;
                             
-                            ReceivedMsgEventHandler hndlr = ReceivedMsg ;
-                            if (hndlr != null)
+                            ReceivedMsgEventHandler handler = ReceivedMsg ;
+                            if (handler != null)
                             {
                                 // Handlers run on a new thread so that a slow handler cannot hold
                                 // up the pipe from accepting the next connection. Their exceptions
@@ -153,7 +153,7 @@ namespace NetworkLayer.Utilitaires
                                                {
                                                    try
                                                    {
-                                                       hndlr(this,args) ;
+                                                       handler(this,args) ;
                                                    }
                                                    catch (Exception e)
                                                    {
