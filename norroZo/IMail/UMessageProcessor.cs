@@ -63,7 +63,7 @@ namespace norroZo.IMail
 
         public override void Process(ProgressTraitment workingTraitment, ReplicationDaemon parentDaemon, UMessage msg, IEnumerable<string> recipients, List<UMessage.Bouncing> bouncingList)
         {
-            string s;
+            string directory;
 
             foreach (string r in recipients)
             {
@@ -71,25 +71,25 @@ namespace norroZo.IMail
                 {
                     // compute directory path
                     if (r.StartsWith("file://"))
-                        s = r.Substring("file://".Length);
+                        directory = r.Substring("file://".Length);
                     else
-                        s = r;
+                        directory = r;
 
                     // Both slash kinds are mapped to the platform separator, and a trailing
                     // separator is ensured so that file names can be appended directly.
-                    s = s.Replace('/', Path.DirectorySeparatorChar).Replace('\\', Path.DirectorySeparatorChar);
+                    directory = directory.Replace('/', Path.DirectorySeparatorChar).Replace('\\', Path.DirectorySeparatorChar);
 
-                    if (!s.EndsWith(Path.DirectorySeparatorChar.ToString()))
-                        s += Path.DirectorySeparatorChar;
+                    if (!directory.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                        directory += Path.DirectorySeparatorChar;
 
                     foreach (UMessageAttachment file in msg.Attachements)
                     {
                         // The source is the attachment's DataFilename resolved under the
                         // configured zone folder; File.Copy fails if the target already exists.
-                        using (var ld = workingTraitment.Logs.DoAndLog("Dépose du fichier dans {0} pour {1}", s + file.Name, msg.SenderName))
+                        using (var ld = workingTraitment.Logs.DoAndLog("Dépose du fichier dans {0} pour {1}", directory + file.Name, msg.SenderName))
                             System.IO.File.Copy(
                                     parentDaemon.Config.ZonePath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + file.DataFilename,     // source
-                                    s + file.Name       // destination
+                                    directory + file.Name       // destination
                                     );
                     }
                 }
@@ -369,13 +369,12 @@ namespace norroZo.IMail
             // an empty string or ";;" counts as valid.
             foreach (string r in email.Split(';'))
             {
-                string r2 = r.Trim();
-                if (r2 != "")
+                string address = r.Trim();
+                if (address != "")
                 {
-                    string m = r2;
                     string charSet = "a-z0-9_\\-\\.\\=";
                     System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("^([" + charSet + "]+)\\@([" + charSet + "]+)\\.([" + charSet + "]+)$");
-                    if (!regex.IsMatch(m))
+                    if (!regex.IsMatch(address))
                         return false;
                 }
             }
@@ -671,19 +670,19 @@ namespace norroZo.IMail
 
         public override void Process(ProgressTraitment workingTraitment, ReplicationDaemon parentDaemon, UMessage msg, IEnumerable<string> recipients, List<UMessage.Bouncing> bouncingList)
         {
-            string sourceFile;
+            string urlText;
             NetworkLayer.Utilitaires.VNWURL url;
             NetworkLayer.Utilitaires.FtpClient client;
-            string fn;
+            string remoteFile;
 
             foreach (string r in recipients)
             {
                 try
                 {
-                    sourceFile = r.Replace("\\", "/");
-                    if (!sourceFile.EndsWith("/"))
-                        sourceFile += '/';
-                    url = NetworkLayer.Utilitaires.VNWURL.FromString(sourceFile);
+                    urlText = r.Replace("\\", "/");
+                    if (!urlText.EndsWith("/"))
+                        urlText += '/';
+                    url = NetworkLayer.Utilitaires.VNWURL.FromString(urlText);
                     using (var ldFtpDo = workingTraitment.Logs.Do("Envoi FTP sur {0}", url.ToSecureString()))
                     {
                         workingTraitment.Logs.DoStep("login");
@@ -701,7 +700,7 @@ namespace norroZo.IMail
                             {
                                 // Each file goes under the URL path, which ends in '/' because one
                                 // is appended to the recipient before parsing.
-                                fn = url.Path + file.Name;
+                                remoteFile = url.Path + file.Name;
                                 workingTraitment.CancelCheck();
                                 using (var ld = workingTraitment.Logs.DoAndLog("Envoi FTP {1} sur {0} pour {2}", url.ToSecureString(), file.Name, msg.SenderName))
                                 {
@@ -709,14 +708,14 @@ namespace norroZo.IMail
                                     {
                                         // Any existing remote file is deleted first and errors are
                                         // ignored, so a missing file does not stop the upload.
-                                        client.DeleteRemoteFile(workingTraitment, fn);
+                                        client.DeleteRemoteFile(workingTraitment, remoteFile);
                                     }
                                     catch
                                     {
                                     }
                                     client.Upload(workingTraitment,
                                             parentDaemon.Config.ZonePath.TrimEnd(System.IO.Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar + file.DataFilename,
-                                            fn
+                                            remoteFile
                                         );
                                 }
                             }

@@ -80,8 +80,7 @@ namespace norroZo.Utilitaire
 		{ 
 			get 
 			{
-				TimeSpan span;
-				span  = DateTime.Now - NextExecution;
+				TimeSpan span = DateTime.Now - NextExecution;
 				return Math.Abs(span.TotalHours) > 1.0;
 			}
 		}
@@ -149,36 +148,36 @@ namespace norroZo.Utilitaire
 						try { File.Delete(dest); }
 						catch {}
 						File.Move(ResultsFiles[cpt], dest);
-						FileInfo fnomcompresse = new FileInfo(dest);
+						FileInfo fichierFinal = new FileInfo(dest);
 						// The zip name cuts at the first dot, not the last. Example:
 						// "rapport.final.csv" becomes "rapport.zip". Two final names sharing the
 						// same prefix therefore map to the same zip file.
-						int indexPoint = fnomcompresse.Name.IndexOf('.');
+						int indexPoint = fichierFinal.Name.IndexOf('.');
 						
 						//trouve son nom comprimé
 						String nomcompresse = "";
 						if( indexPoint >= 0 )
 						{
-							nomcompresse = fnomcompresse.Name.Substring(0, indexPoint) + ".zip";
+							nomcompresse = fichierFinal.Name.Substring(0, indexPoint) + ".zip";
 						}
 						else
-							nomcompresse = fnomcompresse.Name + ".zip";
+							nomcompresse = fichierFinal.Name + ".zip";
 						
 						String destination = file.DirectoryName + "\\"+nomcompresse;
 						
 						FileStream fzip = new FileStream(destination, FileMode.Create);
 						try
 						{
-							ZipSecurizedArchive okfos = new ZipSecurizedArchive(fzip);
+							ZipSecurizedArchive archive = new ZipSecurizedArchive(fzip);
 							// A null password leaves the archive unencrypted.
-							okfos.Password = null;
+							archive.Password = null;
 							try
 							{
-								okfos.AddFile(dest, ResultsFinalNames[cpt]);
+								archive.AddFile(dest, ResultsFinalNames[cpt]);
 							}
 							finally
 							{
-								okfos.Close();
+								archive.Close();
 							}
 						}
 						finally
@@ -455,7 +454,7 @@ namespace norroZo.Utilitaire
 		/// <summary>
 		/// A null or empty table stands for "*" and matches any value.
 		/// </summary>
-		private bool bit_is_set(int[] table, int value)
+		private bool IsListed(int[] table, int value)
 		{
 		    if( table == null || table.Length == 0 ) // *
 		        return true;
@@ -579,12 +578,12 @@ namespace norroZo.Utilitaire
 		public Boolean  NeedExecute( DateTime Now )
 		{
 		    lock(ObjSyncCron)
-		    	if( bit_is_set(_Minutes, Now.Minute)
-		     		&& bit_is_set(_Heures, Now.Hour)
-		      		&& bit_is_set(_Mois, Now.Month)
-		      		&& bit_is_set(_Annee, Now.Year)
-		      		&& bit_is_set(_JdS, (int)Now.DayOfWeek)
-		      		&& bit_is_set(_Jours, Now.Day) )
+		    	if( IsListed(_Minutes, Now.Minute)
+		     		&& IsListed(_Heures, Now.Hour)
+		      		&& IsListed(_Mois, Now.Month)
+		      		&& IsListed(_Annee, Now.Year)
+		      		&& IsListed(_JdS, (int)Now.DayOfWeek)
+		      		&& IsListed(_Jours, Now.Day) )
 		 		return true;
 
 		  	return false;
@@ -741,7 +740,7 @@ namespace norroZo.Utilitaire
 			{
 				#region gestion progression
 
-				ProgressStats.ChangeGeneralProgressionEventHandler changePogressEvent = delegate(ProgressStats stat, int perc)
+				ProgressStats.ChangeGeneralProgressionEventHandler changeProgressEvent = delegate(ProgressStats stat, int perc)
 				{
 					SetProgression(ctx, perc);
 				};
@@ -749,7 +748,7 @@ namespace norroZo.Utilitaire
 				ctx.ProgressTraitment.Stats.ClearSteps();
 				// The handler is detached in the finally block below, so it does not pile up on
 				// the shared stats object across runs.
-				ctx.ProgressTraitment.Stats.ChangeGeneralProgression += changePogressEvent;
+				ctx.ProgressTraitment.Stats.ChangeGeneralProgression += changeProgressEvent;
 				try
 				{
 					SetProgression(ctx, 0);
@@ -777,7 +776,7 @@ namespace norroZo.Utilitaire
 					}
 					finally
 					{
-						ctx.ProgressTraitment.Stats.ChangeGeneralProgression -= changePogressEvent;
+						ctx.ProgressTraitment.Stats.ChangeGeneralProgression -= changeProgressEvent;
 					}
 				}
 				#endregion
@@ -828,60 +827,60 @@ namespace norroZo.Utilitaire
 				// off or the run failed.
 				if( SendReportTo != null && SendReportTo != "" && ( (Flags & CronTabOptions.SendOnlyWhenError) == CronTabOptions.None || outArgs.IsError ) )
 				{
-					StringBuilder GsbTxt = new StringBuilder();
-					GsbTxt.AppendLine("<p class=\"salutations\">");
-					GsbTxt.AppendLine(LoadResources.LoadPack.Translate("Bonjour,"));
-					GsbTxt.AppendLine("</p>");
+					StringBuilder report = new StringBuilder();
+					report.AppendLine("<p class=\"salutations\">");
+					report.AppendLine(LoadResources.LoadPack.Translate("Bonjour,"));
+					report.AppendLine("</p>");
 
-					GsbTxt.AppendLine("<p>");
-					GsbTxt.AppendLine(LoadResources.LoadPack.Translate("Vous recevez ce message pour vous prévenir que conformément à votre demande,"));
-					GsbTxt.AppendLine(LoadResources.LoadPack.StringFormat("la tâche «{0}» a été exécutée sur {1}. ", Libelle, ServiceName));
-					GsbTxt.AppendLine("</p>");
+					report.AppendLine("<p>");
+					report.AppendLine(LoadResources.LoadPack.Translate("Vous recevez ce message pour vous prévenir que conformément à votre demande,"));
+					report.AppendLine(LoadResources.LoadPack.StringFormat("la tâche «{0}» a été exécutée sur {1}. ", Libelle, ServiceName));
+					report.AppendLine("</p>");
 					
 					if( outArgs.Message != "" )
 					{
-						GsbTxt.AppendLine("<p>");
+						report.AppendLine("<p>");
 						if( outArgs.IsError )
-							GsbTxt.AppendLine(LoadResources.LoadPack.Translate("La tâche a renvoyé les erreurs suivantes :"));
+							report.AppendLine(LoadResources.LoadPack.Translate("La tâche a renvoyé les erreurs suivantes :"));
 						else
-							GsbTxt.AppendLine(LoadResources.LoadPack.Translate("La tâche a renvoyé les informations suivantes :"));
-						GsbTxt.AppendLine("</p>");
-						GsbTxt.AppendLine("<code>");
+							report.AppendLine(LoadResources.LoadPack.Translate("La tâche a renvoyé les informations suivantes :"));
+						report.AppendLine("</p>");
+						report.AppendLine("<code>");
 						// Line breaks are turned into <br/> so the message keeps its layout in the
 						// HTML body.
-						GsbTxt.AppendLine(outArgs.Message.Replace("\n", "<br/>"));
-						GsbTxt.AppendLine("</code>");
+						report.AppendLine(outArgs.Message.Replace("\n", "<br/>"));
+						report.AppendLine("</code>");
 					}
 					else
 					{
-						GsbTxt.AppendLine("<p>");
-						GsbTxt.AppendLine(LoadResources.LoadPack.Translate("La tâche n'a pas renvoyé d'information, ce qui signifie le plus souvent qu'elle s'est terminée sans erreur."));
-						GsbTxt.AppendLine("</p>");
+						report.AppendLine("<p>");
+						report.AppendLine(LoadResources.LoadPack.Translate("La tâche n'a pas renvoyé d'information, ce qui signifie le plus souvent qu'elle s'est terminée sans erreur."));
+						report.AppendLine("</p>");
 					}
-					GsbTxt.AppendLine();
+					report.AppendLine();
 					
 					DateTime next =  GetNextExecution(DateTime.Now);
 					if(next.Year > 2000)
 					{
-						GsbTxt.AppendLine("<p class=\"notes\">");
-						GsbTxt.AppendLine(LoadResources.LoadPack.StringFormat("Pour information, cette tâche a été planifiée pour s'exécuter de nouveau le {0} à {1}, heure locale du service.", next.ToLongDateString(), next.ToShortTimeString()));
-						GsbTxt.AppendLine("</p>");
+						report.AppendLine("<p class=\"notes\">");
+						report.AppendLine(LoadResources.LoadPack.StringFormat("Pour information, cette tâche a été planifiée pour s'exécuter de nouveau le {0} à {1}, heure locale du service.", next.ToLongDateString(), next.ToShortTimeString()));
+						report.AppendLine("</p>");
 					
 						TimeSpan span = endAt - startAt;
-						GsbTxt.AppendLine("<p class=\"notes\">");
-						GsbTxt.AppendLine(LoadResources.LoadPack.StringFormat("La tâche a été effectuée en {0}.", LoadResources.LoadPack.FormatDuration(span)));
-						GsbTxt.AppendLine("</p>");
+						report.AppendLine("<p class=\"notes\">");
+						report.AppendLine(LoadResources.LoadPack.StringFormat("La tâche a été effectuée en {0}.", LoadResources.LoadPack.FormatDuration(span)));
+						report.AppendLine("</p>");
 					}
 					
-					GsbTxt.AppendLine();
-					GsbTxt.AppendLine("<div class=\"sign\"><p class=\"name\">");
-					GsbTxt.AppendLine(LoadResources.LoadPack.Translate("Le planificateur de tâches."));
-					GsbTxt.AppendLine("</p>");
-					GsbTxt.AppendLine("</div>");
+					report.AppendLine();
+					report.AppendLine("<div class=\"sign\"><p class=\"name\">");
+					report.AppendLine(LoadResources.LoadPack.Translate("Le planificateur de tâches."));
+					report.AppendLine("</p>");
+					report.AppendLine("</div>");
 
 					UMessage message = new UMessage();
 					message.AddRecipients(SendReportTo);
-					message.BigBody = GsbTxt.ToString();
+					message.BigBody = report.ToString();
 					message.Subject = LoadResources.LoadPack.StringFormat("Tâche «{0}» finie !",  Libelle );
 
 					if( outArgs.Attachments != null )
@@ -958,8 +957,8 @@ namespace norroZo.Utilitaire
 		}
 		public  Instruction InstructionDelete()
 		{
-			TypeQuarantaine qT  = TypeQuarantaine.QuarantaineA;
-			return new InstructionQuarantaine("crontab", NoTache, qT);
+			TypeQuarantaine typeQuarantaine  = TypeQuarantaine.QuarantaineA;
+			return new InstructionQuarantaine("crontab", NoTache, typeQuarantaine);
 		}
 
 		/// <summary>
@@ -967,11 +966,11 @@ namespace norroZo.Utilitaire
 		/// </summary>
 		public static Instruction InstructionDelete(string numero, string Quarantaine)
 		{
-			TypeQuarantaine qT   = TypeQuarantaine.QuarantaineA;
+			TypeQuarantaine typeQuarantaine   = TypeQuarantaine.QuarantaineA;
 			if( Quarantaine != "0" )
-				qT = TypeQuarantaine.RaZQuarantaine;
+				typeQuarantaine = TypeQuarantaine.RaZQuarantaine;
 
-			return new InstructionQuarantaine("crontab", numero, qT);
+			return new InstructionQuarantaine("crontab", numero, typeQuarantaine);
 		}
 	}
 }
