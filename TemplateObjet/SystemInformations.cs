@@ -159,10 +159,10 @@ namespace TemplateObjet
 		/// </summary>
 		private static int GetPhysicalMemory()
 		{
-			int num;
+			int physicalMemory;
 			if (Environment.OSVersion.Platform != PlatformID.Unix)
 			{
-				ulong capacity = (ulong)0;
+				ulong capacity = 0;
 				ManagementObjectSearcher memorySearcher = new ManagementObjectSearcher("SELECT Capacity FROM Win32_PhysicalMemory");
 				memorySearcher.Options.Timeout = new TimeSpan(0, 1, 0);
 				foreach (ManagementObject memory in memorySearcher.Get())
@@ -172,7 +172,7 @@ namespace TemplateObjet
 				}
 				// Some machines report no modules through Win32_PhysicalMemory, so the total from
 				// Win32_ComputerSystem is used instead.
-				if (capacity <= (ulong)0)
+				if (capacity <= 0)
 				{
 					ManagementObjectSearcher systemSearcher = new ManagementObjectSearcher("SELECT TotalPhysicalMemory FROM Win32_ComputerSystem");
 					systemSearcher.Options.Timeout = new TimeSpan(0, 1, 0);
@@ -182,7 +182,7 @@ namespace TemplateObjet
 					}
 				}
 				// Bytes to megabytes: 8589934592 bytes / 1048576 = 8192 MB.
-				num = Convert.ToInt32(capacity / (ulong)1048576);
+				physicalMemory = Convert.ToInt32(capacity / 1048576);
 			}
 			else
 			{
@@ -193,16 +193,16 @@ namespace TemplateObjet
 						Regex regex = new Regex("MemTotal:([ ]+)(?<mem>[0-9]+) kB", RegexOptions.IgnoreCase);
 						while (!streamReader.EndOfStream)
 						{
-							string str = streamReader.ReadLine();
-							foreach (Match match in regex.Matches(str))
+							string line = streamReader.ReadLine();
+							foreach (Match match in regex.Matches(line))
 							{
 								// MemTotal is in kB, so 16384000 kB / 1024 = 16000 MB; the first
 								// matching line ends the search.
-								return Convert.ToInt32(Convert.ToInt64(match.Groups["mem"].Value) / (long)1024);
+								return Convert.ToInt32(Convert.ToInt64(match.Groups["mem"].Value) / 1024);
 							}
 						}
 						// When no MemTotal line is found the result is int.MaxValue, not zero.
-						num = 2147483647;
+						physicalMemory = int.MaxValue;
 					}
 					finally
 					{
@@ -210,7 +210,7 @@ namespace TemplateObjet
 					}
 				}
 			}
-			return num;
+			return physicalMemory;
 		}
 
 		/// <summary>
@@ -231,13 +231,12 @@ namespace TemplateObjet
 				_FrameworkVersion = Environment.Version,
 				_lAllocatedRensarenMemory = Process.GetCurrentProcess().WorkingSet64
 			};
-			TemplateObjet.SystemInformations systemInformation = collector;
 			try
 			{
 				// The category and counter names are the localized French ones, so on a system in
 				// another language this read throws and the value stays zero.
 				performanceCounter = new PerformanceCounter("Fichier d'échange", "Pourcentage d'utilisation", "_Total", true);
-				systemInformation._lSwapUsedMemory = (float)performanceCounter.NextValue();
+				collector._lSwapUsedMemory = performanceCounter.NextValue();
 			}
 			catch
 			{
@@ -245,22 +244,21 @@ namespace TemplateObjet
 			collector._PhysicalMemory = TemplateObjet.SystemInformations.GetPhysicalMemory();
 			try
 			{
-				long num = (long)0;
 				performanceCounter = new PerformanceCounter("Disque logique", "Méga-octets libres", "_Total", true);
-				num = (long)performanceCounter.NextValue();
+				long freeMegabytes = (long)performanceCounter.NextValue();
 				performanceCounter = new PerformanceCounter("Disque logique", "% Espace libre", "_Total", true);
-				float single = performanceCounter.NextValue();
+				float freePercent = performanceCounter.NextValue();
 				// A free percentage of zero would divide by zero, so the total size is reported as
 				// zero instead.
-				if (single == 0f)
+				if (freePercent == 0f)
 				{
-					collector._lDisksSize = (long)0;
+					collector._lDisksSize = 0;
 				}
 				else
 				{
 					// Total size is derived from free space and its share: 50000 MB free at 25 %
 					// gives 100 * 50000 / 25 = 200000 MB.
-					collector._lDisksSize = (long)((long)100 * num / single);
+					collector._lDisksSize = (long)(100 * freeMegabytes / freePercent);
 				}
 			}
 			catch

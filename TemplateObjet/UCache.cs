@@ -45,17 +45,17 @@ namespace TemplateObjet
         // Invalide soit toutes les entrées d'une classe, soit une seule
         public void Invalidate(String className, String key = null)
         {
-            ConcurrentDictionary<String, Object> e = null;
-            if (_CacheData.TryGetValue(className, out e))
+            ConcurrentDictionary<String, Object> entries = null;
+            if (_CacheData.TryGetValue(className, out entries))
             {
                 // A null key clears the entire class but keeps its dictionary, so UseClass is not
                 // raised again for it.
                 if (key == null)
-                    e.Clear();
+                    entries.Clear();
                 else
                 {
                     Object discarded;
-                    e.TryRemove(key, out discarded);
+                    entries.TryRemove(key, out discarded);
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace TemplateObjet
 
             // UseClass fires only when a class is first created; under concurrency GetOrAdd can
             // run the factory more than once, so the event may fire twice.
-            var y = _CacheData.GetOrAdd(className, k =>
+            var entries = _CacheData.GetOrAdd(className, k =>
                 {
                     if (UseClass != null)
                         UseClass(this, new UseClassEventArgs(className));
@@ -169,7 +169,7 @@ namespace TemplateObjet
                 });
 
             // Null values are accepted and cached like any other value.
-            y.AddOrUpdate(key, value, (k, o) => value);
+            entries.AddOrUpdate(key, value, (k, o) => value);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace TemplateObjet
             if (key == null)
                 throw new ArgumentNullException();
 
-            Object g = null;
+            Object value = null;
             var found = false;
 
             ConcurrentDictionary<String, Object> dic;
@@ -192,7 +192,7 @@ namespace TemplateObjet
             if (_CacheData.TryGetValue(className, out dic))
             {
                 // A cached null counts as found, so the callback is not called again for it.
-                if (dic.TryGetValue(key, out g))
+                if (dic.TryGetValue(key, out value))
                     found = true;
             }
 
@@ -200,11 +200,11 @@ namespace TemplateObjet
             {
                 // The callback runs outside any lock, so concurrent misses on the same key may
                 // each call it, and the last Store wins.
-                g = ifNotExistsCall();
-                this.Store(className, key, g);
+                value = ifNotExistsCall();
+                this.Store(className, key, value);
             }
 
-            return g;
+            return value;
         }
     }
 }

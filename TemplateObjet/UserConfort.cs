@@ -31,13 +31,13 @@ namespace TemplateObjet
 		public void CalCulDic()
 		{
 			this._DicSauve.Clear();
-			foreach (UserConfort.InfoSauv listSauve in this.ListSauve)
+			foreach (UserConfort.InfoSauv info in this.ListSauve)
 			{
-				if (listSauve.Key == null)
+				if (info.Key == null)
 				{
 					continue;
 				}
-				this._DicSauve.Add(listSauve.Key, listSauve);
+				this._DicSauve.Add(info.Key, info);
 			}
 		}
 
@@ -114,20 +114,14 @@ namespace TemplateObjet
 			{
 				this.Key = D.Key;
 				this.Value = D.Value;
-				UserConfort.InfoSauv ordre = this;
-				int num = Ordre;
-				Ordre = num + 1;
-				ordre.Ordre = num;
+				this.Ordre = Ordre++;
 			}
 
 			public InfoSauv(string Key, object Value, ref int Ordre)
 			{
 				this.Key = Key;
 				this.Value = Value;
-				UserConfort.InfoSauv num = this;
-				int num1 = Ordre;
-				Ordre = num1 + 1;
-				num.Ordre = num1;
+				this.Ordre = Ordre++;
 			}
 		}
 

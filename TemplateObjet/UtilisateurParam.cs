@@ -56,20 +56,18 @@ namespace TemplateObjet
 		public static TemplateObjet.UtilisateurParam OverwriteIfError(string NomFile, bool MettreEnCache)
 		{
 			TemplateObjet.UtilisateurParam utilisateurParam;
-			TemplateObjet.UtilisateurParam utilisateurParam1 = null;
 			try
 			{
 				utilisateurParam = new TemplateObjet.UtilisateurParam(NomFile, MettreEnCache);
 			}
 			catch
 			{
-				utilisateurParam1 = new TemplateObjet.UtilisateurParam()
+				utilisateurParam = new TemplateObjet.UtilisateurParam()
 				{
 					EnCache = MettreEnCache
 				};
-				File.Delete(utilisateurParam1.GetCompletePath(NomFile));
-				utilisateurParam1.LoadXml(NomFile);
-				utilisateurParam = utilisateurParam1;
+				File.Delete(utilisateurParam.GetCompletePath(NomFile));
+				utilisateurParam.LoadXml(NomFile);
 			}
 			return utilisateurParam;
 		}
@@ -80,54 +78,43 @@ namespace TemplateObjet
 		/// </summary>
 		private string GetCompletePath(string Filename)
 		{
-			string str;
-			char directorySeparatorChar;
-			char chr;
-			char chr1;
+			string path;
 			if (!this.EnCache)
 			{
 				if (this.DossierLocal.Length != 0)
 				{
 					Directory.CreateDirectory(string.Concat(".", Path.DirectorySeparatorChar.ToString(), this.DossierLocal));
-					string str1 = string.Concat(".", Path.DirectorySeparatorChar.ToString());
-					char directorySeparatorChar1 = Path.DirectorySeparatorChar;
-					chr1 = directorySeparatorChar1;
-					str = string.Concat(new string[] { str1, this.DossierLocal.TrimEnd(new char[] { chr1 }), chr1.ToString(), Filename, ".V2.Xml" });
+					path = string.Concat(new string[] { ".", Path.DirectorySeparatorChar.ToString(), this.DossierLocal.TrimEnd(Path.DirectorySeparatorChar), Path.DirectorySeparatorChar.ToString(), Filename, ".V2.Xml" });
 				}
 				else
 				{
-					str = string.Concat(Filename, ".V2.Xml");
+					path = string.Concat(Filename, ".V2.Xml");
 				}
 			}
 			else if (this.DossierCache.Length != 0)
 			{
 				Directory.CreateDirectory(string.Concat(".", Path.DirectorySeparatorChar.ToString(), this.DossierCache));
-				string str2 = string.Concat(".", Path.DirectorySeparatorChar.ToString());
-				char directorySeparatorChar2 = Path.DirectorySeparatorChar;
-				chr = directorySeparatorChar2;
-				directorySeparatorChar = Path.DirectorySeparatorChar;
-				chr1 = directorySeparatorChar;
-				str = string.Concat(new string[] { str2, this.DossierCache.TrimEnd(new char[] { chr }), chr1.ToString(), Filename, ".V2.Xml" });
+				path = string.Concat(new string[] { ".", Path.DirectorySeparatorChar.ToString(), this.DossierCache.TrimEnd(Path.DirectorySeparatorChar), Path.DirectorySeparatorChar.ToString(), Filename, ".V2.Xml" });
 			}
 			else
 			{
-				str = string.Concat(Filename, ".V2.Xml");
+				path = string.Concat(Filename, ".V2.Xml");
 			}
-			return str;
+			return path;
 		}
 
 		public object GetParam(string NameWin, string Param, object defaut)
 		{
 			// The key joins window and parameter with a space, so ("A B", "C") and ("A", "B C")
 			// refer to the same entry.
-			string nameWin = string.Concat(NameWin, " ", Param);
-			if (!this._DicParamValue.ContainsKey(nameWin))
+			string key = string.Concat(NameWin, " ", Param);
+			if (!this._DicParamValue.ContainsKey(key))
 			{
 				return defaut;
 			}
 			else
 			{
-				return this._DicParamValue[nameWin].Value;
+				return this._DicParamValue[key].Value;
 			}
 		}
 
@@ -182,14 +169,14 @@ namespace TemplateObjet
 
 		public void SetParam(string NameWin, string Param, object Valeur)
 		{
-			string nameWin = string.Concat(NameWin, " ", Param);
-			if (!this._DicParamValue.ContainsKey(nameWin))
+			string key = string.Concat(NameWin, " ", Param);
+			if (!this._DicParamValue.ContainsKey(key))
 			{
 				// A new entry is added first so that the assignment below works for both new and
 				// existing names.
-				this._DicParamValue.Add(nameWin, new UtilisateurParam.ParamGenerals.CValue(nameWin, Valeur));
+				this._DicParamValue.Add(key, new UtilisateurParam.ParamGenerals.CValue(key, Valeur));
 			}
-			this._DicParamValue[nameWin].Value = Valeur;
+			this._DicParamValue[key].Value = Valeur;
 		}
 
 		public class ParamGenerals : SerializableXml<UtilisateurParam.ParamGenerals>
